@@ -1,0 +1,305 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Net;
+using CalypsoEngine.GameStateManagement;
+using NetworkStateManagement;
+
+namespace JamStudioOnlineScreen
+{
+    /// <summary>
+    /// The online room menu lets the user pick what kind of room to
+    /// create. It also provides options for browsing existing rooms,
+    /// system link sessions, and telling a friend about the title.
+    /// </summary>
+    class OnlineMenuScreenJ : MenuScreen
+    {
+        #region Fields
+
+        const string roomAdj = "Sharing";
+        NetworkSessionType sessionType;
+        PlayerIndex playerGoingOnline;
+        PlayerIndex? tellFriendRequested;
+
+        #endregion
+
+        #region Initialization
+
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public OnlineMenuScreenJ()
+            : base("Online " + roomAdj + " Rooms")
+        {
+			// Find Public Rooms
+			AddMenuEntry("Find Public " + roomAdj + " Rooms", OnBrowseRooms);
+
+			// Create Public Room
+			AddMenuEntry("Create Public " + roomAdj + " Room", OnCreatePublicRoom);
+
+			// Create Private Room
+			AddMenuEntry("Create Private " + roomAdj + " Room", OnCreatePrivateRoom);
+
+            // System Link Sessions
+            AddMenuEntry("System Link", "Connect to other Xbox 360's on your \n" +
+                "home network", OnSystemLink, true);
+
+            // Tell a friend!
+            AddMenuEntry("Tell A Friend", "Tell a friend about \n" + CalypsoHelper.GameConstants.Instance().GameTitleName + "!",
+                         OnTellFriend, true);
+
+        }
+
+
+        #endregion
+
+        #region Event Handling
+
+
+        /// <summary>
+        /// When the user selects tell a friend!
+        /// </summary>
+        void OnTellFriend(object sender, PlayerIndexEventArgs e)
+        {
+            // Guide UI cannot be opened while the Guide is already showing, so the request is
+            // parked and replayed from RefreshEntries once the Guide closes.
+            if (!Guide.IsVisible)
+                ShowComposeMessage(e.PlayerIndex);
+            else
+                tellFriendRequested = e.PlayerIndex;
+        }
+
+
+        void ShowComposeMessage(PlayerIndex playerIndex)
+        {
+            // Compose needs a profile signed in to Xbox LIVE, not just a local profile; otherwise
+            // the user only gets a notification.
+            if (CalypsoHelper.Functions.CheckIfSignedIn(playerIndex) && CalypsoHelper.Functions.SignedInGamerAt(playerIndex).IsSignedInToLive)
+                Guide.ShowComposeMessage(playerIndex,
+                    "Hey, check out Recording Studio on Xbox LIVE indie games!  We " +
+                    "can make recordings with a headset, microphone, or Kinect and share them" +
+                    " with each other online!", null);
+            else
+                ScreenManager.AddNotificationBox("Please sign in to Xbox LIVE to tell your friends!");
+        }
+
+        /// <summary>
+        /// Shows a pending tell a friend message once the guide
+        /// is no longer visible, then refreshes the menu entries.
+        /// </summary>
+        protected override void RefreshEntries()
+        {
+            // Only one pending request is kept; a second Tell A Friend press while the Guide is up
+            // overwrites the first player's index.
+            if (tellFriendRequested.HasValue && !Guide.IsVisible)
+            {
+                ShowComposeMessage(tellFriendRequested.Value);
+                // Cleared after showing so the compose message is not reopened on every later
+                // refresh.
+                tellFriendRequested = null;
+            }
+            base.RefreshEntries();
+        }
+
+        /// <summary>
+        /// Before going to online rooms, check to see if a profile
+        /// needs to be signed in or to show the sign in confirmation.
+        /// </summary>
+        void ProfileCheck(NetworkSessionType sessionType, PlayerIndex playerIndex,
+            EventHandler<EventArgs> onProfileSignedIn)
+        {
+            // The callback runs only after the sign-in screen reports a signed-in profile; backing
+            // out of that screen never reaches onProfileSignedIn.
+            ProfileSignInScreen signedInScreen = new ProfileSignInScreen(sessionType);
+            signedInScreen.ProfileSignedIn += delegate(object sender, EventArgs e)
+                {
+                    // Once the microphone has been used this session, online features are refused
+                    // and the user is told to restart, instead of continuing.
+                    if (JamStudio.GameConstants.Instance().microphoneAccessed)
+                    {
+                        ScreenManager.AddNotificationBox("The title must be restarted to access online features.\n\n" +
+                            "Please exit to the Dashboard, restart the title,\nand access this option again.  Thank you.");
+                    }
+                    else
+                    {
+                        onProfileSignedIn(this, EventArgs.Empty);
+                    }
+                };
+            ScreenManager.AddScreen(signedInScreen, playerIndex);
+
+        }
+
+        /// <summary>
+        /// Event handler for the Browse Rooms button
+        /// </summary>
+        void OnBrowseRooms(object sender, PlayerIndexEventArgs e)
+        {
+            // FindSessions reads these fields rather than its arguments, so they must be set
+            // before the confirmation box can call it.
+            playerGoingOnline = e.PlayerIndex;
+            sessionType = NetworkSessionType.PlayerMatch;
+
+            ProfileCheck(NetworkSessionType.PlayerMatch,
+                         e.PlayerIndex, delegate(object o, EventArgs x)
+            {
+                // A non-lead controller must confirm first; FindSessions then runs from the
+                // message box handler, otherwise it runs directly.
+                if (e.PlayerIndex != CalypsoHelper.GameConstants.leadController)
+                    ScreenManager.AddMessageBox(CalypsoHelper.Functions.GetGamertag(e.PlayerIndex) + " will be set as lead profile to continue.\n\n" +
+                        "Continue?",
+                        new EventHandler<PlayerIndexEventArgs>(FindSessions));
+                else
+                    FindSessions(sender, e);
+            });
+        }
+
+
+        /// <summary>
+        /// Takes plain EventArgs so it can serve both as the message box callback and as a direct
+        /// call.
+        /// </summary>
+        void FindSessions(object sender, EventArgs e)
+        {
+            try
+            {
+                // Start asynchronously finding a session.
+                IEnumerable<SignedInGamer> gamers =
+                    NetworkSessionComponent.ChooseGamers(sessionType, playerGoingOnline);
+
+                // Any exception from choosing gamers or starting the search goes to the network
+                // error screen instead of leaving the menu.
+                IAsyncResult result =
+                    NetworkSession.BeginFind(sessionType, gamers, null, null, null);
+
+                // Go and display the animated 'searching for sessions' screen.
+                NetworkBusyScreen networkBusyScreen = new NetworkBusyScreen(result);
+
+                // The busy screen owns the async result and raises this event when the find
+                // finishes, which is where EndFind is called.
+                networkBusyScreen.OperationCompleted += FindSessionsOperationCompleted;
+
+                ScreenManager.AddScreen(networkBusyScreen, ControllingPlayer);
+            }
+            catch (Exception exception)
+            {
+                NetworkErrorScreen errorScreen = new NetworkErrorScreen(exception);
+
+                ScreenManager.AddScreen(errorScreen, ControllingPlayer);
+            }
+
+        }
+
+        /// <summary>
+        /// Event handler for when the asynchronous FindSession operation completes.
+        /// </summary>
+        void FindSessionsOperationCompleted(object sender, OperationCompletedEventArgs e)
+        {
+            GameScreen screen;
+
+            try
+            {
+                // End the find.
+                AvailableNetworkSessionCollection availableSessions =
+                    NetworkSession.EndFind(e.AsyncResult);
+
+                // An empty collection is disposed here because no screen takes it; a non-empty one
+                // is handed to JoinSessionScreen.
+                if (availableSessions.Count == 0)
+                {
+                    availableSessions.Dispose();
+
+                    screen = new NotificationBoxScreen(Resources.NoSessionsFound);
+                }
+                else
+                {
+                    screen = new JoinSessionScreen(availableSessions);
+                }
+            }
+            catch (Exception exception)
+            {
+                // EndFind rethrows failures from the async search, so they surface here as an
+                // error screen.
+                screen = new NetworkErrorScreen(exception);
+            }
+
+            // Exactly one screen is always added, whether sessions were found, none were found, or
+            // the find failed.
+            ScreenManager.AddScreen(screen, ControllingPlayer);
+        }
+
+        /// <summary>
+        /// Event handler for the Create Public Room button
+        /// </summary>
+        void OnCreatePublicRoom(object sender, PlayerIndexEventArgs e)
+        {
+            ProfileCheck(NetworkSessionType.PlayerMatch, e.PlayerIndex, delegate(object o, EventArgs x)
+                {
+                    // Same lead-profile confirmation as browsing; the room size screen opens only
+                    // after the player accepts.
+                    if (e.PlayerIndex != CalypsoHelper.GameConstants.leadController)
+                        ScreenManager.AddMessageBox(CalypsoHelper.Functions.GetGamertag(e.PlayerIndex) + " will be set as lead profile to continue.\n\n" +
+                            "Continue?",
+                            delegate(object m, PlayerIndexEventArgs p)
+                            {
+                                // The true flag separates the public room from the private one,
+                                // which passes false.
+                                RoomSizeMenuScreen screen = new RoomSizeMenuScreen(NetworkSessionType.PlayerMatch, true);
+
+                                ScreenManager.AddScreen(screen, e.PlayerIndex);                                    
+                            });
+                    else
+                    {
+                        RoomSizeMenuScreen screen = new RoomSizeMenuScreen(NetworkSessionType.PlayerMatch, true);
+
+                        ScreenManager.AddScreen(screen, e.PlayerIndex);
+                    }
+                });
+        }
+
+
+        /// <summary>
+        /// Event handler for the Create Private Room button
+        /// </summary>
+        void OnCreatePrivateRoom(object sender, PlayerIndexEventArgs e)
+        {
+            ProfileCheck(NetworkSessionType.PlayerMatch, e.PlayerIndex, delegate(object o, EventArgs x)
+            {
+                if (e.PlayerIndex != CalypsoHelper.GameConstants.leadController)
+                    ScreenManager.AddMessageBox(CalypsoHelper.Functions.GetGamertag(e.PlayerIndex) + " will be set as lead profile to continue.\n\n" +
+                        "Continue?",
+                        delegate(object m, PlayerIndexEventArgs p)
+                        {
+                            RoomSizeMenuScreen screen = new RoomSizeMenuScreen(NetworkSessionType.PlayerMatch, false);
+
+                            ScreenManager.AddScreen(screen, e.PlayerIndex);                                    
+                        });
+                else
+                {
+                    // The private room path differs from the public one only in the false flag
+                    // passed here.
+                    RoomSizeMenuScreen screen = new RoomSizeMenuScreen(NetworkSessionType.PlayerMatch, false);
+
+                    ScreenManager.AddScreen(screen, e.PlayerIndex);
+                }
+            });
+        }
+
+        /// <summary>
+        /// Event handler for the System Link button
+        /// </summary>
+        void OnSystemLink(object sender, PlayerIndexEventArgs e)
+        {
+            ProfileCheck(NetworkSessionType.SystemLink, e.PlayerIndex, delegate(object o, EventArgs x)
+            {
+                // System Link skips the lead-profile confirmation and goes straight to the
+                // create-or-find choice.
+                GameScreen screen = new CreateOrFindSessionScreen(NetworkSessionType.SystemLink, "Create Sharing Room", "Find Sharing Room");
+
+                ScreenManager.AddScreen(screen, e.PlayerIndex);
+            });
+        }
+        #endregion
+    }
+}
