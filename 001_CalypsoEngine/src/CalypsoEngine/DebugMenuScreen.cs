@@ -3,7 +3,6 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using CalypsoHelper;
-using CalypsoHelper.Input;
 using CalypsoEngine;
 using CalypsoEngine.GameStateManagement;
 

@@ -166,7 +166,7 @@ namespace CalypsoHelper
         /// </summary>
         /// <param name="spriteBatch">The SpriteBatch object used for the draw call.</param>
         /// <param name="texture">The texture to draw.</param>
-        public static void DrawFullScreen(SpriteBatch spriteBatch, Texture2D texture)
+        public static void DrawFullScreen(this SpriteBatch spriteBatch, Texture2D texture)
         {
             // Scaled to fit the screen width only, so a texture with a different aspect ratio may
             // leave bands or be cropped vertically.

@@ -23,6 +23,12 @@ namespace JamStudio
     {
         public static GraphicsDeviceManager graphics;
 
+        /// <summary>
+        /// The number of screens the edit menu closes when it was opened straight from gameplay:
+        /// itself alone, so that the gameplay screen stays.
+        /// </summary>
+        public const int DOUBLETS = 1;
+
         bool dataFilesVerified = true;
 
         /// <summary>
@@ -98,7 +104,7 @@ namespace JamStudio
                     Player p = new Player();
                     p.playerIndex = (Microsoft.Xna.Framework.PlayerIndex)i;
                     p.SetToDrums();
-                    p.inputSource.SetSource(CalypsoEngine.InputSource.InputSourceType.Drum, i);
+                    p.inputSource.SetSource(CalypsoEngine.InputSource.InputSourceType.GamePad, i);
                     CalypsoEngine.PlayerManager.AddPlayer(p);
                 }
             }

@@ -1,7 +1,5 @@
 using System.Reflection;
 using CalypsoEngine;
-using CalypsoEngine.ContentManagement;
-using CalypsoEngine.UpdateManagement;
 using CalypsoHelper;
 using JamStudio.Recording;
 using Microsoft.Xna.Framework;

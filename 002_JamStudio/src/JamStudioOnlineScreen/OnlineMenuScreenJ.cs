@@ -13,14 +13,13 @@ namespace JamStudioOnlineScreen
     /// create. It also provides options for browsing existing rooms,
     /// system link sessions, and telling a friend about the title.
     /// </summary>
-    class OnlineMenuScreenJ : MenuScreen
+    class OnlineMenuScreenJ : MenuScreenWithTellAFriend
     {
         #region Fields
 
         const string roomAdj = "Sharing";
         NetworkSessionType sessionType;
         PlayerIndex playerGoingOnline;
-        PlayerIndex? tellFriendRequested;
 
         #endregion
 
@@ -31,7 +30,7 @@ namespace JamStudioOnlineScreen
         /// Constructor.
         /// </summary>
         public OnlineMenuScreenJ()
-            : base("Online " + roomAdj + " Rooms")
+            : base("Online " + roomAdj + " Rooms", JamStudio.GameConstants.tellAFriendText)
         {
 			// Find Public Rooms
 			AddMenuEntry("Find Public " + roomAdj + " Rooms", OnBrowseRooms);
@@ -47,8 +46,7 @@ namespace JamStudioOnlineScreen
                 "home network", OnSystemLink, true);
 
             // Tell a friend!
-            AddMenuEntry("Tell A Friend", "Tell a friend about \n" + CalypsoHelper.GameConstants.Instance().GameTitleName + "!",
-                         OnTellFriend, true);
+            AddTellAFriend(true);
 
         }
 
@@ -57,51 +55,6 @@ namespace JamStudioOnlineScreen
 
         #region Event Handling
 
-
-        /// <summary>
-        /// When the user selects tell a friend!
-        /// </summary>
-        void OnTellFriend(object sender, PlayerIndexEventArgs e)
-        {
-            // Guide UI cannot be opened while the Guide is already showing, so the request is
-            // parked and replayed from RefreshEntries once the Guide closes.
-            if (!Guide.IsVisible)
-                ShowComposeMessage(e.PlayerIndex);
-            else
-                tellFriendRequested = e.PlayerIndex;
-        }
-
-
-        void ShowComposeMessage(PlayerIndex playerIndex)
-        {
-            // Compose needs a profile signed in to Xbox LIVE, not just a local profile; otherwise
-            // the user only gets a notification.
-            if (CalypsoHelper.Functions.CheckIfSignedIn(playerIndex) && CalypsoHelper.Functions.SignedInGamerAt(playerIndex).IsSignedInToLive)
-                Guide.ShowComposeMessage(playerIndex,
-                    "Hey, check out Recording Studio on Xbox LIVE indie games!  We " +
-                    "can make recordings with a headset, microphone, or Kinect and share them" +
-                    " with each other online!", null);
-            else
-                ScreenManager.AddNotificationBox("Please sign in to Xbox LIVE to tell your friends!");
-        }
-
-        /// <summary>
-        /// Shows a pending tell a friend message once the guide
-        /// is no longer visible, then refreshes the menu entries.
-        /// </summary>
-        protected override void RefreshEntries()
-        {
-            // Only one pending request is kept; a second Tell A Friend press while the Guide is up
-            // overwrites the first player's index.
-            if (tellFriendRequested.HasValue && !Guide.IsVisible)
-            {
-                ShowComposeMessage(tellFriendRequested.Value);
-                // Cleared after showing so the compose message is not reopened on every later
-                // refresh.
-                tellFriendRequested = null;
-            }
-            base.RefreshEntries();
-        }
 
         /// <summary>
         /// Before going to online rooms, check to see if a profile

@@ -119,7 +119,7 @@ namespace JamStudioOnlineScreen
         /// Static, so the received recording and its editor outlive this screen instance and are
         /// shared by every instance.
         /// </summary>
-        public static PlaybackEditor playbackEditor = new PlaybackEditor(GameConstants.Instance().SaveType);
+        public static PlaybackEditor playbackEditor = new PlaybackEditor(JamStudio.GameConstants.Instance().SaveType);
         internal static ScreenSpace currentScreenSpace = ScreenSpace.EditingSpace;
 
         #endregion
@@ -314,7 +314,7 @@ namespace JamStudioOnlineScreen
             PlayerIndex index = PlayerIndex.One;
 
             bool isOpen =
-                input.IsNewButtonPress(Buttons.Start, ControllingPlayer, ref index, true);
+                input.IsNewButtonPress(Buttons.Start, ControllingPlayer, out index, true);
 
 
             if (isOpen)
@@ -360,7 +360,7 @@ namespace JamStudioOnlineScreen
 
             // The Guide cannot open a second dialog while it is showing, so the request is queued
             // in keyboardRequested.
-            if (input.IsNewButtonPress(Buttons.Y, playerIndex, ref index))
+            if (input.IsNewButtonPress(Buttons.Y, playerIndex, out index))
             {
                 if (!Microsoft.Xna.Framework.GamerServices.Guide.IsVisible)
                 {
@@ -372,15 +372,15 @@ namespace JamStudioOnlineScreen
                 }
             }
 
-            if (input.IsNewButtonPress(Buttons.X, playerIndex, ref index))
+            if (input.IsNewButtonPress(Buttons.X, playerIndex, out index))
             {
                 OnSaveSharedSong();
             }
-            if (input.IsNewButtonPress(Buttons.B, playerIndex, ref index))
+            if (input.IsNewButtonPress(Buttons.B, playerIndex, out index))
             {
                 OnCopySelected();
             }
-            if (input.IsNewButtonPress(Buttons.Back, playerIndex, ref index))
+            if (input.IsNewButtonPress(Buttons.Back, playerIndex, out index))
             {
                 currentScreenSpace = ScreenSpace.EditingSpace;
                 Text.DisplayMessage("Your Editing Space is now active.");

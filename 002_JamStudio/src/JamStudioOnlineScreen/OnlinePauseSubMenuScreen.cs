@@ -54,7 +54,7 @@ namespace JamStudioOnlineScreen
             }
             count++;
 
-            AddMenuEntry("Tell A Friend", "Tell a friend about \n" + GameConstants.Instance().GameTitleName, OnTellFriend, false);
+            AddMenuEntry("Tell A Friend", "Tell a friend about \n" + JamStudio.GameConstants.Instance().GameTitleName, OnTellFriend, false);
         }
 
         /// <summary>

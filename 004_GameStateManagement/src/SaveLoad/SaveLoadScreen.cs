@@ -1,7 +1,7 @@
 #region Using Statements
 using System;
 using CalypsoHelper;
-using GameStateManagement;
+using CalypsoEngine.GameStateManagement;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
@@ -103,14 +103,14 @@ namespace SaveLoad
             // The menu screen is going away, so return to the previous screen.
             if (input.IsMenuCancel(ControllingPlayer, out playerIndex))
             {
-                // Cancel is checked before the WaitForRefresh guard, so the player can leave even
+                // Cancel is checked before the WaitForActivity guard, so the player can leave even
                 // while a refresh is pending.
                 ExitScreen();
                 return;
             }
 
             // Select, delete and movement are all ignored until the pending refresh finishes.
-            if (!SaveLoadManager.WaitForRefresh)
+            if (!SaveLoadManager.WaitForActivity)
             {
                 // Detect the number of save games.
                 int numSaveGames = SaveLoadManager.SaveGameDescriptions.Count;

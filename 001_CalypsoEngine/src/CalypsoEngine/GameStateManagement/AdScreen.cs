@@ -15,7 +15,6 @@ using Microsoft.Xna.Framework.Storage;
 #endif
 
 using CalypsoHelper;
-using CalypsoHelper.GameItems;
 using CalypsoEngine.GameStateManagement;
 using M = System.Math;
 

@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Input;
 using CalypsoHelper;
-using CalypsoEngine.Rendering;
 
 namespace CalypsoEngine.GameStateManagement
 {
@@ -171,7 +170,7 @@ namespace CalypsoEngine.GameStateManagement
 
                 DrawFunctions.Draw(spriteBatch, GHdrumTexture, drumLocation, halfTransparent);
 
-                text = GamePadType.GuitarController.ToString();
+                text = GamePadType.DrumKit.ToString();
             }
             else if ((int)playerIndex == 0 || (int)playerIndex == 3)
             {
@@ -179,7 +178,7 @@ namespace CalypsoEngine.GameStateManagement
 
                 DrawFunctions.Draw(spriteBatch, RBdrumTexture, drumLocation, halfTransparent);
 
-                text = GamePadType.GuitarController.ToString();
+                text = GamePadType.DrumKit.ToString();
             }
             else
             {
@@ -226,7 +225,7 @@ namespace CalypsoEngine.GameStateManagement
 
             // A guitar-type pad holding LeftShoulder shows the GH drum icon. Otherwise it shows
             // the RB drum icon.
-            if (gamePadTypes[(int)playerIndex] == GamePadType.GuitarController)
+            if (gamePadTypes[(int)playerIndex] == GamePadType.DrumKit)
             {
                 if (GamePad.GetState(playerIndex).IsButtonDown(Buttons.LeftShoulder))
                 {

@@ -210,7 +210,7 @@ namespace CalypsoEngine.GameStateManagement
                 // 200x40, it is drawn at (540, 340).
                 Vector2 textPosition = (viewportSize - textSize) / 2;
 
-                Color textColor = new Color(255, 255, 255, TransitionAlpha);
+                Color textColor = new Color(255, 255, 255, (int)TransitionAlpha);
 
                 spriteBatch.Begin();
                 spriteBatch.DrawString(font, message, textPosition, textColor);

@@ -88,6 +88,11 @@ namespace CalypsoEngine.GameStateManagement
             AddMenuEntry(text, null, action, spacer);
         }
 
+        protected void AddMenuEntry(string text, string secondaryText, EventHandler<PlayerIndexEventArgs> action)
+        {
+            AddMenuEntry(text, secondaryText, action, false);
+        }
+
         protected void AddMenuEntry(string text, string secondaryText, EventHandler<PlayerIndexEventArgs> action, bool spacer)
         {
             // Entries added without an explicit offset take the shared offset from GameConstants.
@@ -360,7 +365,7 @@ namespace CalypsoEngine.GameStateManagement
                 titlePosition.X += (titleOrigin.X - positionX);
             
             // The title fades with the screen's transition.
-            Color titleColor = new Color(192, 192, 192, TransitionAlpha);
+            Color titleColor = new Color(192, 192, 192, (int)TransitionAlpha);
             
             // The title slides up by as much as 100 px as the transition moves toward off.
             titlePosition.Y -= transitionOffset * 100;

@@ -334,6 +334,14 @@ namespace CalypsoEngine.GameStateManagement
       }
 
       /// <summary>
+      /// Adds a new screen that any player may control.
+      /// </summary>
+      public void AddScreen(GameScreen screen)
+      {
+        AddScreen(screen, null);
+      }
+
+      /// <summary>
       /// Adds a new screen to the screen manager.
       /// </summary>
       public void AddScreen(GameScreen screen, PlayerIndex? controllingPlayer)
@@ -350,6 +358,12 @@ namespace CalypsoEngine.GameStateManagement
 
         screens.Add(screen);
       }
+
+
+        public void AddMessageBox(string message, EventHandler<PlayerIndexEventArgs> action)
+        {
+            AddMessageBox(message, action, null);
+        }
 
 
         public void AddMessageBox(string message, EventHandler<PlayerIndexEventArgs> action, PlayerIndex? controllingPlayer)
@@ -505,7 +519,7 @@ namespace CalypsoEngine.GameStateManagement
 
             spriteBatch.Draw(blankTexture,
                              new Rectangle(0, 0, viewport.Width, viewport.Height),
-                             new Color(0, 0, 0, (byte)alpha));
+                             new Color(0, 0, 0, (int)(byte)alpha));
 
             spriteBatch.End();
         }

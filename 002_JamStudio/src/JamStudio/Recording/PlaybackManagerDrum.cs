@@ -1,7 +1,6 @@
 using System;
 using Microsoft.Xna.Framework.Media;
 using Microsoft.Xna.Framework.Input;
-using JamStudio.View;
 
 namespace JamStudio.Recording
 {

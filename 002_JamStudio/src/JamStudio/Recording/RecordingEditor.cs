@@ -10,10 +10,8 @@ namespace JamStudio.Recording
     using Microsoft.Xna.Framework.GamerServices;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using Microsoft.Xna.Framework.Xact;
     using CalypsoEngine;
     using JamStudio.Screen;
-    using JamStudio.Peripheral;
     using CalypsoEngine.GameStateManagement;
     using CalypsoHelper;
     #endregion
@@ -211,7 +209,7 @@ namespace JamStudio.Recording
         {
             if (song == null)
             {
-                song = (ISongSave)CalypsoHelper.Functions.CreateInstance(GameConstants.Instance().SaveType);
+                song = (ISongSave)CalypsoHelper.Functions.CreateInstance(JamStudio.GameConstants.Instance().SaveType);
             }
             workingCopy = song;
             ((SongSaveMic)workingCopy).AssignIds();
@@ -544,7 +542,7 @@ namespace JamStudio.Recording
                 {
                     MicrophoneManager.UnMute();
 
-                    if (GameConstants.Instance().kinectMode)
+                    if (JamStudio.GameConstants.Instance().kinectMode)
                     {
                         lowerVolume = true;
                     }
@@ -600,7 +598,7 @@ namespace JamStudio.Recording
                 lowerBound = timeBar.MarkerTwo;
                 upperBound = timeBar.MarkerOne;
             }
-            undoManager.Delete(lowerBound, upperBound, workingCopy, TracksToDelete, timeBar, screenManager);
+            undoManager.Delete(lowerBound, upperBound, workingCopy, TracksToDelete, timeBar, screenManager, e.PlayerIndex);
         }
 
         void OnDeleteCancelled(object sender, PlayerIndexEventArgs e)

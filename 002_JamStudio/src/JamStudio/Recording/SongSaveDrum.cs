@@ -19,7 +19,6 @@ using Microsoft.Xna.Framework.Input;
 
 using CalypsoEngine;
 using CalypsoEngine.GameStateManagement;
-using CalypsoEngine.AnimationEngine;
 using CalypsoHelper;
 
 using JamStudio.Recording;

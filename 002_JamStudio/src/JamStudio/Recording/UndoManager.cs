@@ -17,10 +17,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
 using CalypsoEngine.GameStateManagement;
-using CalypsoEngine.AnimationEngine;
 using CalypsoEngine;
 using CalypsoHelper;
-using CalypsoReadWrite;
 #endregion
 
 namespace JamStudio.Recording

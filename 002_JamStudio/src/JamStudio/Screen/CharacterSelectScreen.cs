@@ -120,7 +120,7 @@ namespace JamStudio.Screen
         {
             base.HandleInput(input);
             PlayerIndex index;
-            if (transitionState == TransitionState.Normal)
+            if (transitionState == TransitionState.Idle)
             {
                 // check for a press of the left shoulder button to switch between a random and the user's avatar
                 if (input.IsNewButtonPress(Buttons.LeftShoulder, ControllingPlayer, out index))

@@ -17,9 +17,7 @@ using Microsoft.Xna.Framework.GamerServices;
 
 using CalypsoEngine;
 using CalypsoEngine.GameStateManagement;
-using CalypsoEngine.AnimationEngine;
 using CalypsoHelper;
-using CalypsoReadWrite;
 
 using JamStudio.Recording;
 

@@ -125,7 +125,7 @@ namespace JamStudio.Screen
         {
             // With no players there is no InputDrum to read, so the screen closes before any entry
             // reaches into PlayerManager.player.
-            if (PlayerManager.player.Count == 0)
+            if (CalypsoEngine.PlayerManager.player.Count == 0)
             {
                 //loading from main menu most likely
                 Text.DisplayMessage("Whoops!  Enter this screen from gameplay to use.");

@@ -13,7 +13,7 @@ namespace JamStudio.Screen
     /// <summary>
     /// Adds game-specific test actions to the base debug menu.
     /// </summary>
-    class DebugMenuScreenJ : DebugMenuScreen
+    class DebugMenuScreenJ : CalypsoEngine.DebugMenuScreen
     {
         public DebugMenuScreenJ()
         {

@@ -8,12 +8,10 @@ namespace JamStudio.Screen
     using Microsoft.Xna.Framework.GamerServices;
     using Microsoft.Xna.Framework.Graphics;
     using Microsoft.Xna.Framework.Input;
-    using Microsoft.Xna.Framework.Xact;
     using CalypsoHelper;
     using JamStudio.Recording;
     using CalypsoEngine.GameStateManagement;
     using CalypsoEngine;
-    using JamStudio.Peripheral;
     public class JamStudioGameplayScreen : GameplayScreen
     {
         #region PsychedelicMode
@@ -58,7 +56,7 @@ namespace JamStudio.Screen
         public JamStudioGameplayScreen()
         {
             this.recordingEditor = new RecordingEditor(typeof(PauseMenuScreenJ),
-                                         false, GameConstants.Instance().SaveType);
+                                         false, JamStudio.GameConstants.Instance().SaveType);
         }
 
         protected override void ChildLoadContent(ScreenManager screenManager)

@@ -243,7 +243,7 @@ namespace JamStudio.Screen
         {
             // Playmode stop lets the cue finish according to its authored release rather than
             // cutting off at once.
-            music.Stop(AudioStopOptions.Playmode);
+            music.Stop(AudioStopOptions.AsAuthored);
 
             base.ExitScreen();
         }
@@ -324,7 +324,7 @@ namespace JamStudio.Screen
                 // stop playing music
                 if (!music.IsStopping && !music.IsStopped)
                 {
-                    music.Stop(AudioStopOptions.Playmode);
+                    music.Stop(AudioStopOptions.AsAuthored);
                 }
             }
 

@@ -5,9 +5,7 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Media;
 using CalypsoEngine.GameStateManagement;
-using JamStudio.SaveLoad;
 using JamStudio.Recording;
-using JamStudio.Online;
 
 namespace JamStudio.Screen
 {
