@@ -18,6 +18,7 @@ namespace JamStudio
         private static WaveBank waveBankMusic;
         private static SoundBank soundBankMusic;
         private static AudioEngine audioEngine;
+        private static WaveBank waveBank;
         private static SoundBank soundBank;
 
         /// <summary>
@@ -29,10 +30,12 @@ namespace JamStudio
         public static void Initialize()
         {
             audioEngine = new AudioEngine("Content\\Audio\\MyGameAudio.xgs");
+            waveBank = new WaveBank(audioEngine, @"Content\Audio\Wave Bank.xwb");
+            soundBank = new SoundBank(audioEngine, @"Content\Audio\Sound Bank.xsb");
 
             // Load the wave bank at global scope
             waveBankMusic = new WaveBank(audioEngine,
-                @"Content/Audio/Wave Bank Music.xwb", 0, 4);
+                @"Content/Audio/Wave Bank Music.xwb");
 
             soundBankMusic = new SoundBank(audioEngine, @"Content/Audio/Sound Bank Music.xsb");
 

@@ -57,6 +57,20 @@ namespace CalypsoEngine.GameStateManagement
                 Buttons.DPadDown
             };
 
+        /// <summary>
+        /// The keys that press a pad's buttons, so that the game can also be played from a
+        /// keyboard: Enter is A, the letters B, X and Y their buttons, S is Start, Backspace is
+        /// Back and the arrows are the D-pad.
+        /// </summary>
+        private static readonly Dictionary<Buttons, Keys> buttonKeys =
+            new Dictionary<Buttons, Keys>
+            {
+                { Buttons.A, Keys.Enter }, { Buttons.B, Keys.B }, { Buttons.X, Keys.X }, { Buttons.Y, Keys.Y },
+                { Buttons.Start, Keys.S }, { Buttons.Back, Keys.Back },
+                { Buttons.DPadUp, Keys.Up }, { Buttons.DPadDown, Keys.Down },
+                { Buttons.DPadLeft, Keys.Left }, { Buttons.DPadRight, Keys.Right }
+            };
+
         #endregion
 
         #endregion
@@ -119,6 +133,12 @@ namespace CalypsoEngine.GameStateManagement
                     GamePadWasConnected[i] = true;
                 }
             }
+        }
+
+        private static bool IsButtonKeyDown(Buttons button, KeyboardState keyboardState)
+        {
+            Keys key;
+            return buttonKeys.TryGetValue(button, out key) && keyboardState.IsKeyDown(key);
         }
 
         public static void SetActiveControllers(bool[] isActive)
@@ -235,7 +255,8 @@ namespace CalypsoEngine.GameStateManagement
                     // Converts the playerIndex into int
                     var i = (int)playerIndex;
 
-                    return (CurrentGamePadStates[i].IsButtonDown(button) && LastGamePadStates[i].IsButtonUp(button));
+                    return (CurrentGamePadStates[i].IsButtonDown(button) && LastGamePadStates[i].IsButtonUp(button)) ||
+                           (IsButtonKeyDown(button, CurrentKeyboardStates[i]) && !IsButtonKeyDown(button, LastKeyboardStates[i]));
                 }
                 else
                 {
@@ -290,7 +311,7 @@ namespace CalypsoEngine.GameStateManagement
                     // Converts the playerIndex into int
                     var i = (int)playerIndex;
 
-                    return (CurrentGamePadStates[i].IsButtonDown(button));
+                    return (CurrentGamePadStates[i].IsButtonDown(button) || IsButtonKeyDown(button, CurrentKeyboardStates[i]));
                 }
                 else
                 {
