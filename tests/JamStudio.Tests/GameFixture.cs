@@ -1,0 +1,84 @@
+using System;
+using System.IO;
+using System.Linq;
+using CalypsoEngine.GameStateManagement;
+using JamStudio;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace JamStudio.Tests
+{
+    /// <summary>
+    /// The one JamStudioGame of the test run, started as Program starts it (the engine holds its
+    /// state in statics, so a process has one game). Storage goes to a folder of its own.
+    /// </summary>
+    public sealed class GameFixture : IDisposable
+    {
+        public static readonly string StorageRoot = Path.Combine(Path.GetTempPath(), "JamStudioTests-" + Environment.ProcessId);
+
+        public JamStudioGame Game { get; }
+
+        public GameFixture()
+        {
+            Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", StorageRoot);
+            Game = new JamStudioGame();
+            Game.RunOneFrame();
+        }
+
+        public ScreenManager ScreenManager
+        {
+            get { return Game.Components.OfType<ScreenManager>().Single(); }
+        }
+
+        public GameScreen TopScreen
+        {
+            get { return ScreenManager.GetScreens().Last(s => s.ScreenState != ScreenState.Hidden && !s.IsExiting); }
+        }
+
+        public void Frames(int count)
+        {
+            for (int i = 0; i < count; i++)
+                Game.RunOneFrame();
+        }
+
+        /// <summary>Runs frames until the condition holds; fails after about ten seconds.</summary>
+        public void FramesUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 600 && !condition(); i++)
+                Game.RunOneFrame();
+            Assert.True(condition(), "the game did not reach the expected state");
+        }
+
+        /// <summary>
+        /// Presses keys on the screen that has the focus, through an InputState as the
+        /// ScreenManager hands it on, then lets a frame run.
+        /// </summary>
+        public void Press(params Keys[] keys)
+        {
+            InputState input = new InputState();
+            for (int i = 0; i < InputState.MaxInputs; i++)
+                input.CurrentKeyboardStates[i] = new KeyboardState(keys);
+            TopScreen.HandleInput(input);
+            Frames(1);
+        }
+
+        public T Screen<T>() where T : GameScreen
+        {
+            return ScreenManager.GetScreens().OfType<T>().LastOrDefault();
+        }
+
+        public void Dispose()
+        {
+            Game.Dispose();
+            try { Directory.Delete(StorageRoot, true); } catch (IOException) { }
+        }
+    }
+
+    [CollectionDefinition("Game")]
+    public class GameCollection : ICollectionFixture<GameFixture>
+    {
+    }
+}
