@@ -598,7 +598,7 @@ namespace JamStudio.Recording
                 lowerBound = timeBar.MarkerTwo;
                 upperBound = timeBar.MarkerOne;
             }
-            undoManager.Delete(lowerBound, upperBound, workingCopy, TracksToDelete, timeBar, screenManager, e.PlayerIndex);
+            undoManager.Delete(lowerBound, upperBound, workingCopy, TracksToDelete, timeBar, screenManager, e != null ? e.PlayerIndex : (PlayerIndex?)null);
         }
 
         void OnDeleteCancelled(object sender, PlayerIndexEventArgs e)
