@@ -26,13 +26,9 @@ namespace CalypsoEngine.GameStateManagement
         private LoadOperation loadOperation;
         private object parameters;
         /// <summary>
-        /// Written by the worker thread and polled by Update on the game thread. Because success is
-        /// assigned before this flag, Update never reads the result before the operation has
-        /// finished.
+        /// Written by the worker thread and polled by Update on the game thread.
         /// </summary>
         private volatile bool loadCompleted;
-
-        private bool success;
 
         /// <summary>
         /// Constructs a LoadingPopUpScreen and begins the progress of the LoadOperation.
@@ -55,9 +51,7 @@ namespace CalypsoEngine.GameStateManagement
         /// </summary>
         private void OperationThread()
         {
-            // This order matters: setting loadCompleted first could let Update read a stale
-            // success value.
-            success = loadOperation(parameters);
+            loadOperation(parameters);
             loadCompleted = true;
         }
 
@@ -73,9 +67,8 @@ namespace CalypsoEngine.GameStateManagement
 
             if (loadCompleted)
             {
-                // On failure OnLoadComplete is skipped, but the screen still exits.
-                if (success)
-                    OnLoadComplete(null);
+                // Raised whether or not the operation succeeded, so the caller always moves on.
+                OnLoadComplete(null);
 
                 //called once after the load finished.
                 ExitScreen();
