@@ -65,6 +65,22 @@ namespace JamStudio.Tests
             Frames(1);
         }
 
+        /// <summary>
+        /// Takes the game past its boot screen as a player does, the first time it is asked:
+        /// Enter past the company logo, then Enter (the A button) at "Press Start".
+        /// </summary>
+        public void Boot()
+        {
+            if (JamStudio.GameConstants.Instance().Booted)
+                return;
+            FramesUntil(() => Screen<BootScreen>() != null);
+            Frames(40);
+            Press(Keys.Enter);
+            Frames(40);
+            Press(Keys.Enter);
+            FramesUntil(() => JamStudio.GameConstants.Instance().Booted);
+        }
+
         public T Screen<T>() where T : GameScreen
         {
             return ScreenManager.GetScreens().OfType<T>().LastOrDefault();

@@ -38,8 +38,7 @@ namespace JamStudio.Tests
         /// <summary>A main menu built afresh, as quitting a recording session builds it.</summary>
         void ToMainMenu()
         {
-            if (!JamStudio.GameConstants.Instance().Booted)
-                new StartTests(game).BootScreenLeadsToTheMainMenu();
+            game.Boot();
             LoadingScreen.Load(game.ScreenManager, false, null, new BackgroundScreen(), new MainMenuScreenJ());
             game.FramesUntil(() => game.TopScreen is MainMenuScreenJ);
         }

@@ -1,5 +1,4 @@
 using CalypsoEngine.GameStateManagement;
-using Microsoft.Xna.Framework.Input;
 using Xunit;
 
 namespace JamStudio.Tests
@@ -17,11 +16,7 @@ namespace JamStudio.Tests
         [Fact]
         public void BootScreenLeadsToTheMainMenu()
         {
-            game.FramesUntil(() => game.Screen<BootScreen>() != null);
-            game.Frames(40);
-            game.Press(Keys.Enter);   // past the company logo
-            game.Frames(40);
-            game.Press(Keys.Enter);   // "Press Start": the A button
+            game.Boot();
             game.FramesUntil(() => game.Screen<JamStudio.Screen.MainMenuScreenJ>() != null);
         }
     }
