@@ -49,7 +49,8 @@ namespace JamStudio.Tests
         {
             for (int i = 0; i < 600 && !condition(); i++)
                 Game.RunOneFrame();
-            Assert.True(condition(), "the game did not reach the expected state");
+            Assert.True(condition(), "the game did not reach the expected state; screens: " +
+                string.Join(", ", ScreenManager.GetScreens().Select(s => s.GetType().Name + " " + s.ScreenState)));
         }
 
         /// <summary>
@@ -67,7 +68,8 @@ namespace JamStudio.Tests
 
         /// <summary>
         /// Takes the game past its boot screen as a player does, the first time it is asked:
-        /// Enter past the company logo, then Enter (the A button) at "Press Start".
+        /// Enter past the company logo, Enter (the A button) at "Press Start", and Enter to close
+        /// the first-time welcome page over the main menu.
         /// </summary>
         public void Boot()
         {
@@ -78,7 +80,9 @@ namespace JamStudio.Tests
             Press(Keys.Enter);
             Frames(40);
             Press(Keys.Enter);
-            FramesUntil(() => JamStudio.GameConstants.Instance().Booted);
+            FramesUntil(() => Screen<SlideshowScreen>() != null);
+            Press(Keys.Enter);
+            FramesUntil(() => Screen<SlideshowScreen>() == null);
         }
 
         public T Screen<T>() where T : GameScreen
