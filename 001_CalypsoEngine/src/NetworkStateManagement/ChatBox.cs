@@ -91,16 +91,17 @@ namespace NetworkStateManagement
             while (font.MeasureString(message).X > this.Width * 0.9)
             {
                 // Truncate the string to allowed size
-                string subString = message.Substring(0, maxChatMessageCharacters);
+                string subString = message.Substring(0, Math.Min(maxChatMessageCharacters, message.Length));
 
                 // A row is cut at the last space within the first 50 characters, and the next row
-                // begins with that space. With no space past index 0, it is cut at exactly 50.
+                // begins with that space. With no space past index 0, it is cut after those 50
+                // (or fewer) characters.
                 int breakPos = subString.LastIndexOf(" ");
 
                 // If there's no " ", break at allowed size
                 if (breakPos <= 0)
                 {
-                    breakPos = maxChatMessageCharacters;
+                    breakPos = subString.Length;
                 }
                 else
                 {
