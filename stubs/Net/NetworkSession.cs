@@ -77,7 +77,11 @@ namespace Microsoft.Xna.Framework.Net
 
         public int MaxGamers { get { return shared.MaxGamers; } }
 
-        public NetworkSessionState SessionState { get { return disposed ? NetworkSessionState.Ended : shared.State; } }
+        /// <summary>A view that has left, or was removed from, the session sees it ended.</summary>
+        public NetworkSessionState SessionState
+        {
+            get { return disposed || !shared.Views.Contains(this) ? NetworkSessionState.Ended : shared.State; }
+        }
 
         public NetworkSessionType SessionType { get { return shared.Type; } }
 
