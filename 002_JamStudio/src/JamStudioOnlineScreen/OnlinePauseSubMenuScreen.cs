@@ -11,17 +11,15 @@ using NetworkStateManagement;
 
 namespace JamStudioOnlineScreen
 {
-    class OnlinePauseSubMenuScreen : MenuScreen
+    class OnlinePauseSubMenuScreen : MenuScreenWithTellAFriend
     {
         private PlayerIndex? friendListRequested = null;
         private PlayerIndex? keyboardRequested = null;
 
         private NetworkGamer kickMe;
 
-        private PlayerIndex? tellFriendRequested = null;
-
         public OnlinePauseSubMenuScreen()
-            :base("Share Etc.")
+            :base("Share Etc.", JamStudio.GameConstants.tellAFriendText)
         {
             // count tracks the index of the entry being inserted, so MenuEntries[count - 1] is the
             // entry just added.
@@ -54,7 +52,7 @@ namespace JamStudioOnlineScreen
             }
             count++;
 
-            AddMenuEntry("Tell A Friend", "Tell a friend about \n" + JamStudio.GameConstants.Instance().GameTitleName, OnTellFriend, false);
+            AddTellAFriend(false);
         }
 
         /// <summary>
@@ -68,12 +66,6 @@ namespace JamStudioOnlineScreen
             {
                 ShowFriendsList((PlayerIndex)friendListRequested);
                 friendListRequested = null;
-            }
-
-            if (tellFriendRequested != null && !Guide.IsVisible)
-            {
-                ShowComposeMessage((PlayerIndex)tellFriendRequested);
-                tellFriendRequested = null;
             }
 
             if (keyboardRequested != null && !Guide.IsVisible)
@@ -213,33 +205,6 @@ namespace JamStudioOnlineScreen
                     new NotificationBoxScreen("Please use " + hostGamer.Gamertag + "'s controller to invite friends.");
 
                 ScreenManager.AddScreen(warning, null);
-            }
-        }
-
-        void OnTellFriend(object sender, PlayerIndexEventArgs e)
-        {
-            if (!Guide.IsVisible)
-            {
-                ShowComposeMessage(e.PlayerIndex);
-            }
-            else
-            {
-                tellFriendRequested = e.PlayerIndex;
-            }
-        }
-
-        private void ShowComposeMessage(PlayerIndex playerIndex)
-        {
-            // Composing a message needs a gamer signed in to Xbox LIVE on that controller;
-            // otherwise a notice is shown.
-            if (Functions.CheckIfSignedIn(playerIndex) && Functions.SignedInGamerAt(playerIndex).IsSignedInToLive)
-            {
-                Guide.ShowComposeMessage(playerIndex, "Hey, check out Recording Studio on Xbox LIVE indie games!  " +
-                    "We can make recordings with a headset, microphone, or Kinect and share them with each other online!", null);
-            }
-            else
-            { 
-                ScreenManager.AddNotificationBox("Please sign in to Xbox LIVE to tell your friends!");
             }
         }
     }
