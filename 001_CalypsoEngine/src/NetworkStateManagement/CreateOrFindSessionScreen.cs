@@ -37,36 +37,67 @@ namespace NetworkStateManagement
 
         void OnFindSessions(object sender, PlayerIndexEventArgs e)
         {
-            try
-            {
-                IEnumerable<SignedInGamer> gamers = NetworkSessionComponent.ChooseGamers(sessionType, e.PlayerIndex);
-
-                NetworkBusyScreen busyScreen = new NetworkBusyScreen(
-                    NetworkSession.BeginFind(sessionType, gamers, null, null, null));
-                busyScreen.OperationCompleted += FindSessionsOperationCompleted;
-
-                ScreenManager.AddScreen(busyScreen, e.PlayerIndex);
-            }
-            catch (Exception exception)
-            {
-                ScreenManager.AddScreen(new NetworkErrorScreen(exception), e.PlayerIndex);
-            }
+            FindSessions(ScreenManager, sessionType, e.PlayerIndex, e.PlayerIndex);
         }
 
         /// <summary>
-        /// Shows the sessions found, or says that there were none.
+        /// Searches for sessions of a type for the player going online: a busy screen while the
+        /// search runs, then the sessions found, or a message that there were none.
         /// </summary>
-        void FindSessionsOperationCompleted(object sender, OperationCompletedEventArgs e)
+        public static void FindSessions(ScreenManager screenManager, NetworkSessionType sessionType,
+                                        PlayerIndex playerGoingOnline, PlayerIndex? controllingPlayer)
+        {
+            try
+            {
+                // Start asynchronously finding a session.
+                IEnumerable<SignedInGamer> gamers =
+                    NetworkSessionComponent.ChooseGamers(sessionType, playerGoingOnline);
+
+                // Any exception from choosing gamers or starting the search goes to the network
+                // error screen instead of leaving the menu.
+                IAsyncResult result =
+                    NetworkSession.BeginFind(sessionType, gamers, null, null, null);
+
+                // Go and display the animated 'searching for sessions' screen.
+                NetworkBusyScreen networkBusyScreen = new NetworkBusyScreen(result);
+
+                // The busy screen owns the async result and raises this event when the find
+                // finishes, which is where EndFind is called.
+                networkBusyScreen.OperationCompleted += delegate(object sender, OperationCompletedEventArgs e)
+                {
+                    FindSessionsOperationCompleted(screenManager, controllingPlayer, e);
+                };
+
+                screenManager.AddScreen(networkBusyScreen, controllingPlayer);
+            }
+            catch (Exception exception)
+            {
+                NetworkErrorScreen errorScreen = new NetworkErrorScreen(exception);
+
+                screenManager.AddScreen(errorScreen, controllingPlayer);
+            }
+
+        }
+
+        /// <summary>
+        /// Event handler for when the asynchronous FindSession operation completes.
+        /// </summary>
+        static void FindSessionsOperationCompleted(ScreenManager screenManager, PlayerIndex? controllingPlayer, OperationCompletedEventArgs e)
         {
             GameScreen screen;
 
             try
             {
-                AvailableNetworkSessionCollection availableSessions = NetworkSession.EndFind(e.AsyncResult);
+                // End the find.
+                AvailableNetworkSessionCollection availableSessions =
+                    NetworkSession.EndFind(e.AsyncResult);
 
+                // An empty collection is disposed here because no screen takes it; a non-empty one
+                // is handed to JoinSessionScreen.
                 if (availableSessions.Count == 0)
                 {
                     availableSessions.Dispose();
+
                     screen = new NotificationBoxScreen(Resources.NoSessionsFound);
                 }
                 else
@@ -76,10 +107,14 @@ namespace NetworkStateManagement
             }
             catch (Exception exception)
             {
+                // EndFind rethrows failures from the async search, so they surface here as an
+                // error screen.
                 screen = new NetworkErrorScreen(exception);
             }
 
-            ScreenManager.AddScreen(screen, ControllingPlayer);
+            // Exactly one screen is always added, whether sessions were found, none were found, or
+            // the find failed.
+            screenManager.AddScreen(screen, controllingPlayer);
         }
     }
 }

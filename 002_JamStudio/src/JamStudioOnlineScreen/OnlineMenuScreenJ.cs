@@ -115,71 +115,7 @@ namespace JamStudioOnlineScreen
         /// </summary>
         void FindSessions(object sender, EventArgs e)
         {
-            try
-            {
-                // Start asynchronously finding a session.
-                IEnumerable<SignedInGamer> gamers =
-                    NetworkSessionComponent.ChooseGamers(sessionType, playerGoingOnline);
-
-                // Any exception from choosing gamers or starting the search goes to the network
-                // error screen instead of leaving the menu.
-                IAsyncResult result =
-                    NetworkSession.BeginFind(sessionType, gamers, null, null, null);
-
-                // Go and display the animated 'searching for sessions' screen.
-                NetworkBusyScreen networkBusyScreen = new NetworkBusyScreen(result);
-
-                // The busy screen owns the async result and raises this event when the find
-                // finishes, which is where EndFind is called.
-                networkBusyScreen.OperationCompleted += FindSessionsOperationCompleted;
-
-                ScreenManager.AddScreen(networkBusyScreen, ControllingPlayer);
-            }
-            catch (Exception exception)
-            {
-                NetworkErrorScreen errorScreen = new NetworkErrorScreen(exception);
-
-                ScreenManager.AddScreen(errorScreen, ControllingPlayer);
-            }
-
-        }
-
-        /// <summary>
-        /// Event handler for when the asynchronous FindSession operation completes.
-        /// </summary>
-        void FindSessionsOperationCompleted(object sender, OperationCompletedEventArgs e)
-        {
-            GameScreen screen;
-
-            try
-            {
-                // End the find.
-                AvailableNetworkSessionCollection availableSessions =
-                    NetworkSession.EndFind(e.AsyncResult);
-
-                // An empty collection is disposed here because no screen takes it; a non-empty one
-                // is handed to JoinSessionScreen.
-                if (availableSessions.Count == 0)
-                {
-                    availableSessions.Dispose();
-
-                    screen = new NotificationBoxScreen(Resources.NoSessionsFound);
-                }
-                else
-                {
-                    screen = new JoinSessionScreen(availableSessions);
-                }
-            }
-            catch (Exception exception)
-            {
-                // EndFind rethrows failures from the async search, so they surface here as an
-                // error screen.
-                screen = new NetworkErrorScreen(exception);
-            }
-
-            // Exactly one screen is always added, whether sessions were found, none were found, or
-            // the find failed.
-            ScreenManager.AddScreen(screen, ControllingPlayer);
+            CreateOrFindSessionScreen.FindSessions(ScreenManager, sessionType, playerGoingOnline, ControllingPlayer);
         }
 
         /// <summary>
