@@ -32,6 +32,7 @@ namespace JamStudio
 
         private Microsoft.Xna.Framework.Audio.Microphone microphone;
         private byte[] micSamples;
+        private int micSamplesFilled;
         private List<byte[]> audioFeed;
         private int audioFeedPosition;
         /// <summary>
@@ -313,9 +314,13 @@ namespace JamStudio
         {
             try
             {
-                // Fills all of micSamples; ProcessBuffer relies on the whole array holding fresh
-                // data.
-                microphone.GetData(micSamples, 0, micSamples.Length);
+                // MonoGame raises BufferReady before a whole buffer is captured, so the data is
+                // gathered until micSamples is full; ProcessBuffer relies on the whole array
+                // holding fresh data.
+                micSamplesFilled += microphone.GetData(micSamples, micSamplesFilled, micSamples.Length - micSamplesFilled);
+                if (micSamplesFilled < micSamples.Length)
+                    return;
+                micSamplesFilled = 0;
                 ProcessBuffer();
             }
             catch (NoMicrophoneConnectedException)
