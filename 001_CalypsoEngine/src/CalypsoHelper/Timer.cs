@@ -104,8 +104,9 @@ namespace CalypsoHelper
         public void Set(TimeSpan newTime)
         {
             // Backdates the start so GetTime() returns newTime right now. For example, clock 100s
-            // and newTime 30s give a start of 70s. The paused flag is left as it is.
-            startTime = currentTime - newTime;
+            // and newTime 30s give a start of 70s. The paused flag is left as it is; a paused
+            // timer counts from the moment it was paused.
+            startTime = (paused ? pauseTime : currentTime) - newTime;
         }
 
         /// <summary>
