@@ -143,6 +143,8 @@ namespace JamStudio.Recording
 
         private static ISongSave workingCopy;
 
+        private static Recorder.MicrophoneForceStopEventHandler forceStopHandler;
+
         float oldVolume = 1;
 
         protected ScreenManager screenManager;
@@ -171,8 +173,11 @@ namespace JamStudio.Recording
             }
 
             // A forced stop from the microphone still merges whatever was recorded, through
-            // OnForceStop.
-            Recorder.MicrophoneForceStop += OnForceStop;
+            // OnForceStop of the newest editor only: the song and the undo history are shared, so
+            // an earlier editor's handler would merge the take a second time.
+            Recorder.MicrophoneForceStop -= forceStopHandler;
+            forceStopHandler = OnForceStop;
+            Recorder.MicrophoneForceStop += forceStopHandler;
             Recorder.Stop();
 
             ClearUndoRedo();
