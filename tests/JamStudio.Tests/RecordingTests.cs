@@ -54,6 +54,7 @@ namespace JamStudio.Tests
 
         Session StartSession()
         {
+            RecordingEditor.SetSong(null);   // a new session's empty song, whatever earlier tests left
             Session session = new Session();
             game.ScreenManager.AddScreen(session, null);
             // Its first update while active queues the pop-ups and the microphone select screen.
