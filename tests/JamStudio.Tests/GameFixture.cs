@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using CalypsoEngine.GameStateManagement;
 using JamStudio;
 using Microsoft.Xna.Framework;
@@ -83,6 +84,23 @@ namespace JamStudio.Tests
             FramesUntil(() => Screen<SlideshowScreen>() != null);
             Press(Keys.Enter);
             FramesUntil(() => Screen<SlideshowScreen>() == null);
+        }
+
+        /// <summary>
+        /// Answers the box on top once it takes input, Enter accepting and Escape refusing, and
+        /// tells what it said.
+        /// </summary>
+        public string Answer(Keys key = Keys.Enter)
+        {
+            FramesUntil(() => TopScreen is NotificationBoxScreen && TopScreen.ScreenState == ScreenState.Active);
+            string text = Message((NotificationBoxScreen)TopScreen);
+            Press(key);
+            return text;
+        }
+
+        public static string Message(NotificationBoxScreen box)
+        {
+            return (string)typeof(NotificationBoxScreen).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
         }
 
         public T Screen<T>() where T : GameScreen

@@ -52,13 +52,6 @@ namespace JamStudio.Tests
             return entry;
         }
 
-        /// <summary>Answers the message box on top once it takes input: Enter yes, Escape no.</summary>
-        void Answer(Keys key)
-        {
-            game.FramesUntil(() => game.TopScreen is MessageBoxScreen && game.TopScreen.ScreenState == ScreenState.Active);
-            game.Press(key);
-        }
-
         /// <summary>
         /// Closes what lies over a screen of type T as a player would (Enter on the boot screen
         /// and on boxes, Escape elsewhere) until that screen is on top and settled.
@@ -95,7 +88,7 @@ namespace JamStudio.Tests
         {
             game.Press(Keys.Escape);
             Choose("Exit Recording Session");
-            Answer(Keys.Enter);
+            game.Answer(Keys.Enter);
         }
 
         [Fact]
@@ -141,7 +134,7 @@ namespace JamStudio.Tests
                 Assert.Equal(SettingsJ.Instance.autosave, saved.autosave);
 
                 Choose("Restore Defaults");
-                Answer(Keys.Enter);
+                game.Answer(Keys.Enter);
                 bool defaultWide = GraphicsAdapter.DefaultAdapter.IsWideScreen;
                 Assert.Equal(defaultWide, SettingsJ.Instance.widescreen);
                 Assert.Equal(defaultWide ? 1280 : 960, JamStudioGame.graphics.PreferredBackBufferWidth);
@@ -282,12 +275,12 @@ namespace JamStudio.Tests
             try
             {
                 Choose("Exit");
-                Answer(Keys.Escape);
+                game.Answer(Keys.Escape);
                 game.Frames(1);
                 Assert.False(exiting);
 
                 game.Press(Keys.Escape);    // the same question as the Exit entry
-                Answer(Keys.Enter);
+                game.Answer(Keys.Enter);
                 game.Frames(1);
                 Assert.True(exiting);
             }

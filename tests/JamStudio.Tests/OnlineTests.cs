@@ -34,20 +34,6 @@ namespace JamStudio.Tests
             game.Press(Keys.Enter);
         }
 
-        static string Message(NotificationBoxScreen box)
-        {
-            return (string)typeof(NotificationBoxScreen).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(box);
-        }
-
-        /// <summary>Accepts the notification on top, once it takes input, and tells its text.</summary>
-        string AcceptNotification()
-        {
-            game.FramesUntil(() => game.TopScreen is NotificationBoxScreen && game.TopScreen.ScreenState == ScreenState.Active);
-            string text = Message((NotificationBoxScreen)game.TopScreen);
-            game.Press(Keys.Enter);
-            return text;
-        }
-
         static NetworkSession Host(int maxGamers)
         {
             return NetworkSession.EndCreate(NetworkSession.BeginCreate(NetworkSessionType.SystemLink,
@@ -108,7 +94,7 @@ namespace JamStudio.Tests
             game.FramesUntil(() => game.TopScreen is OnlinePauseMenuScreen);
             game.Press(Keys.Up);                         // the last entry, Leave Room
             game.Press(Keys.Enter);
-            Assert.StartsWith(Resources.ConfirmEndSession, AcceptNotification());
+            Assert.StartsWith(Resources.ConfirmEndSession, game.Answer());
             UntilOnTop<JamStudio.Screen.MainMenuScreenJ>();
 
             guest.Update();
@@ -145,7 +131,7 @@ namespace JamStudio.Tests
                 sender.SendSongShareRequest(host.LocalGamers[0], host.RemoteGamers[0]);
                 turnOf(guest);
                 receiver.ReadIncomingPackets(guest.LocalGamers[0]);
-                AcceptNotification();                    // "... wants to send you the recording"
+                game.Answer();                    // "... wants to send you the recording"
 
                 for (int i = 0; i < 10; i++)
                 {
@@ -182,7 +168,7 @@ namespace JamStudio.Tests
             game.ScreenManager.AddScreen(new CreateOrFindSessionScreen(NetworkSessionType.SystemLink), PlayerIndex.One);
             game.Frames(2);
             Select(1);                                   // Find: no room is open
-            Assert.StartsWith(Resources.NoSessionsFound, AcceptNotification());
+            Assert.StartsWith(Resources.NoSessionsFound, game.Answer());
 
             NetworkSession host = Host(4);
             game.FramesUntil(() => game.TopScreen is CreateOrFindSessionScreen);
@@ -195,7 +181,7 @@ namespace JamStudio.Tests
             UntilOnTop<OnlineMusicRoom>();
 
             host.RemoteGamers[0].Machine.RemoveFromSession();   // the host's Kick Player
-            Assert.StartsWith(Resources.ErrorRemovedByHost, AcceptNotification());
+            Assert.StartsWith(Resources.ErrorRemovedByHost, game.Answer());
             UntilOnTop<JamStudio.Screen.MainMenuScreenJ>();
             host.Dispose();
         }
@@ -212,12 +198,12 @@ namespace JamStudio.Tests
 
             NetworkSession other = JoinAsSecondMachine();      // takes the last place first
             Select(0);
-            Assert.StartsWith(Resources.ErrorSessionFull, AcceptNotification());
+            Assert.StartsWith(Resources.ErrorSessionFull, game.Answer());
 
             host.Dispose();
             game.FramesUntil(() => game.TopScreen is JoinSessionScreen);
             Select(0);
-            Assert.StartsWith(Resources.ErrorSessionNotFound, AcceptNotification());
+            Assert.StartsWith(Resources.ErrorSessionNotFound, game.Answer());
 
             other.Dispose();
             game.FramesUntil(() => game.TopScreen is JoinSessionScreen);
@@ -268,7 +254,7 @@ namespace JamStudio.Tests
                 game.ScreenManager.AddScreen(new OnlineMenuScreenJ(), null);
                 game.Frames(2);
                 Select(3);                               // System Link
-                Assert.StartsWith("The title must be restarted", AcceptNotification());
+                Assert.StartsWith("The title must be restarted", game.Answer());
                 Assert.Null(game.Screen<CreateOrFindSessionScreen>());
                 game.FramesUntil(() => game.TopScreen is OnlineMenuScreenJ);
                 game.Press(Keys.Escape);

@@ -103,8 +103,7 @@ namespace JamStudio.Tests
 
         IEnumerable<string> Notifications()
         {
-            FieldInfo message = typeof(NotificationBoxScreen).GetField("message", BindingFlags.NonPublic | BindingFlags.Instance);
-            return game.ScreenManager.GetScreens().OfType<NotificationBoxScreen>().Select(box => (string)message.GetValue(box));
+            return game.ScreenManager.GetScreens().OfType<NotificationBoxScreen>().Select(GameFixture.Message);
         }
 
         [Fact]

@@ -65,12 +65,6 @@ namespace JamStudio.Tests
             }
         }
 
-        void Accept()
-        {
-            game.FramesUntil(() => game.TopScreen is MessageBoxScreen && game.TopScreen.ScreenState == ScreenState.Active);
-            game.Press(Keys.Enter);
-        }
-
         void PressAll(params Keys[] keys)
         {
             foreach (Keys key in keys)
@@ -115,7 +109,7 @@ namespace JamStudio.Tests
 
                 DateTime saved = SaveLoad.SaveLoadManager.SaveGameDescriptions[0].Timestamp;
                 game.Press(Keys.Enter);                       // the saved slot: overwriting asks first
-                Accept();
+                game.Answer();
                 Assert.Equal(new[] { "SongSaveGame1.xml", "SongSaveGameDescription1.xml" }, SongFiles());
                 Assert.True(SaveLoad.SaveLoadManager.SaveGameDescriptions[0].Timestamp > saved);
 
@@ -123,7 +117,7 @@ namespace JamStudio.Tests
                 ToMainMenu();
                 PressAll(Keys.Down, Keys.Enter, Keys.Enter);  // Load Recording, Load Recording
                 game.Press(Keys.Enter);                       // the save
-                Accept();                                     // "Do you want to load this recording?"
+                game.Answer();                                     // "Do you want to load this recording?"
                 game.FramesUntil(() => game.Screen<JamStudioGameplayScreen>() != null);
                 var loaded = ((SongSaveMic)RecordingEditor.Song).songSegmentList;
                 Assert.Equal(2, loaded.Count);
@@ -138,7 +132,7 @@ namespace JamStudio.Tests
                 ToMainMenu();
                 PressAll(Keys.Down, Keys.Enter, Keys.Enter);
                 game.Press(Keys.Back);                        // delete the save
-                Accept();
+                game.Answer();
                 Assert.Empty(SongFiles());
                 game.Press(Keys.Enter);                       // nothing left to load: nothing happens
                 Assert.IsType<SaveLoad.LoadGameScreen>(game.TopScreen);
@@ -160,7 +154,7 @@ namespace JamStudio.Tests
                 Assert.Equal(new[] { "CORRUPTED DATA", "Lost" },
                     SaveLoad.SaveLoadManager.SaveGameDescriptions.Select(d => d.ChapterName).OrderBy(n => n));
                 game.Press(Keys.Enter);                       // either one fails to load
-                Accept();
+                game.Answer();
                 game.FramesUntil(() => game.Screen<JamStudioGameplayScreen>() != null);
                 Assert.Null(game.Screen<LoadingPopUpScreen>());
                 Assert.True(RecordingEditor.Song.IsEmpty);
@@ -174,7 +168,7 @@ namespace JamStudio.Tests
             PressAll(Keys.Down, Keys.Down, Keys.Enter);       // Load Sample Recording
             Assert.Equal("Sample: A440 Tone", Assert.Single(SaveLoad.SaveLoadManager.SaveGameDescriptions).ChapterName);
             game.Press(Keys.Enter);
-            Accept();
+            game.Answer();
             game.FramesUntil(() => game.Screen<JamStudioGameplayScreen>() != null);
             AudioSegment tone = Assert.Single(((SongSaveMic)RecordingEditor.Song).songSegmentList);
             Assert.Equal(16000, tone.sampleRate);
