@@ -67,6 +67,27 @@ namespace JamStudio.Tests
                 UntilOnTop<JamStudio.Screen.MainMenuScreenJ>();
         }
 
+        /// <summary>
+        /// Runs a frame and tells which space's editor was drawn active: only an active time bar
+        /// draws its button callouts, which keep the sprite batch they were last drawn with.
+        /// </summary>
+        OnlineMusicRoom.ScreenSpace SpaceDrawnActive()
+        {
+            BindingFlags flags = BindingFlags.NonPublic | BindingFlags.Instance;
+            FieldInfo timeBar = typeof(PlaybackEditor).GetField("timeBar", flags);
+            FieldInfo callouts = typeof(TimeBar).GetField("buttonCallouts", flags);
+            FieldInfo batch = callouts.FieldType.GetField("spriteBatch", flags);
+            object editing = callouts.GetValue(timeBar.GetValue(typeof(OnlineMusicRoom)
+                .GetField("recordingEditor", flags).GetValue(game.Screen<OnlineMusicRoom>())));
+            object sharing = callouts.GetValue(timeBar.GetValue(OnlineMusicRoom.playbackEditor));
+            batch.SetValue(editing, null);
+            batch.SetValue(sharing, null);
+            game.Frames(1);
+            bool editingActive = batch.GetValue(editing) != null;
+            Assert.NotEqual(editingActive, batch.GetValue(sharing) != null);
+            return editingActive ? OnlineMusicRoom.ScreenSpace.EditingSpace : OnlineMusicRoom.ScreenSpace.SharingSpace;
+        }
+
         [Fact]
         public void ASystemLinkRoomIsCreatedHostedAndEndedByLeavingIt()
         {
@@ -90,6 +111,12 @@ namespace JamStudio.Tests
             guest.SessionEnded += (s, e) => guestEnd = e.EndReason;
 
             UntilOnTop<OnlineMusicRoom>();
+            // The space the buttons act on is the one drawn active, before and after Back.
+            for (int i = 0; i < 2; i++)
+            {
+                Assert.Equal(OnlineMusicRoom.currentScreenSpace, SpaceDrawnActive());
+                game.Press(Keys.Back);
+            }
             game.Press(Keys.S);                          // Start: the room's pause menu
             game.FramesUntil(() => game.TopScreen is OnlinePauseMenuScreen);
             game.Press(Keys.Up);                         // the last entry, Leave Room

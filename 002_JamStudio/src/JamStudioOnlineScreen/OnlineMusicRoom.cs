@@ -508,25 +508,25 @@ namespace JamStudioOnlineScreen
                 string sharingSpaceHeader = "Sharing Space";
 
                 #region Drawing Editing and Boundary Space
-                // Draw order puts the active space's editor first and the other one dimmed (flag
-                // true). Status text is drawn between them.
+                // Draw order puts the active space's editor first (flag true) and the other one
+                // dimmed (flag false). Status text is drawn between them.
                 if (currentScreenSpace == ScreenSpace.EditingSpace)
                 {
-                    recordingEditor.Draw(spriteBatch, gameTime, false, editingSpaceHeader, editingSpaceSongName);
+                    recordingEditor.Draw(spriteBatch, gameTime, true, editingSpaceHeader, editingSpaceSongName);
 
                     Text.Draw(spriteBatch, gameTime);
 
                     playbackEditor.Draw(ScreenManager.SpriteBatch,
-                        gameTime, true, sharingSpaceHeader, shareSpaceSongName);
+                        gameTime, false, sharingSpaceHeader, shareSpaceSongName);
                 }
                 else //currentScreenSpace = ScreenSpace.SharingSpace
                 {
                     playbackEditor.Draw(ScreenManager.SpriteBatch,
-                        gameTime, false, sharingSpaceHeader, shareSpaceSongName);
+                        gameTime, true, sharingSpaceHeader, shareSpaceSongName);
 
                     Text.Draw(spriteBatch, gameTime);
 
-                    recordingEditor.Draw(spriteBatch, gameTime, true, editingSpaceHeader, editingSpaceSongName);
+                    recordingEditor.Draw(spriteBatch, gameTime, false, editingSpaceHeader, editingSpaceSongName);
                 }
                 #endregion
             }
