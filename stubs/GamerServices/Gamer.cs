@@ -104,12 +104,18 @@ namespace Microsoft.Xna.Framework.GamerServices
     {
     }
 
-    /// <summary>A plain component: there are no gamer services to pump here.</summary>
+    /// <summary>Pumps the Guide: a finished keyboard request's callback runs here, on the game's thread.</summary>
     public class GamerServicesComponent : GameComponent
     {
         public GamerServicesComponent(Game game)
             : base(game)
         {
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            Guide.Update();
+            base.Update(gameTime);
         }
     }
 }
