@@ -1,5 +1,6 @@
 // Stand-in for XNA's gamer profiles (Microsoft.Xna.Framework.GamerServices): one local profile,
-// named after the user of this machine, is signed in on PlayerIndex.One. It is no guest, is
+// whose gamertag is the setting XNA_GAMERTAG (by default the user of this machine), is signed in
+// on PlayerIndex.One. It is no guest, is
 // signed in to LIVE and may buy content and, unless the game is a trial, play online, so that
 // the game's own checks run their course. Nobody signs in or out while the program runs.
 using System;
@@ -11,7 +12,7 @@ namespace Microsoft.Xna.Framework.GamerServices
     public abstract class Gamer
     {
         static readonly SignedInGamerCollection signedInGamers = new SignedInGamerCollection(
-            new List<SignedInGamer> { new SignedInGamer(Environment.UserName, PlayerIndex.One) });
+            new List<SignedInGamer> { new SignedInGamer(GamertagSetting(), PlayerIndex.One) });
 
         protected Gamer(string gamertag)
         {
@@ -19,6 +20,12 @@ namespace Microsoft.Xna.Framework.GamerServices
         }
 
         public string Gamertag { get; }
+
+        static string GamertagSetting()
+        {
+            string gamertag = Environment.GetEnvironmentVariable("XNA_GAMERTAG");
+            return string.IsNullOrEmpty(gamertag) ? Environment.UserName : gamertag;
+        }
 
         public static SignedInGamerCollection SignedInGamers { get { return signedInGamers; } }
 

@@ -1,7 +1,8 @@
 // Stand-in for XNA's network gamers and packets (Microsoft.Xna.Framework.Net), part of the
-// local-only session stand-in in NetworkSession.cs: PacketWriter and PacketReader are binary
-// writer and reader over memory; SendData hands a copy of the written packet to the session and
-// empties the writer, and ReceiveData loads the next packet into the reader.
+// session stand-in in NetworkSession.cs: PacketWriter and PacketReader are binary writer and
+// reader over memory; SendData hands a copy of the written packet to the session, which carries
+// it to the machines of its recipients, and empties the writer; ReceiveData loads the next
+// packet that reached this gamer into the reader.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -51,9 +52,14 @@ namespace Microsoft.Xna.Framework.Net
 
         public SignedInGamer SignedInGamer { get; }
 
+        /// <summary>Reads what has arrived for the session, then tells whether a packet waits for this gamer.</summary>
         public bool IsDataAvailable
         {
-            get { lock (inbox) return inbox.Count > 0; }
+            get
+            {
+                Session.Pump();
+                lock (inbox) return inbox.Count > 0;
+            }
         }
 
         internal void Enqueue(byte[] data, int senderId)

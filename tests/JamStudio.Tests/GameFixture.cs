@@ -14,7 +14,8 @@ namespace JamStudio.Tests
 {
     /// <summary>
     /// The one JamStudioGame of the test run, started as Program starts it (the engine holds its
-    /// state in statics, so a process has one game). Storage goes to a folder of its own.
+    /// state in statics, so a process has one game). Storage, and the list of open network
+    /// sessions, go to a folder of its own.
     /// </summary>
     public sealed class GameFixture : IDisposable
     {
@@ -25,6 +26,7 @@ namespace JamStudio.Tests
         public GameFixture()
         {
             Environment.SetEnvironmentVariable("XNA_STORAGE_ROOT", StorageRoot);
+            Environment.SetEnvironmentVariable("XNA_SESSIONS_ROOT", Path.Combine(StorageRoot, "Sessions"));
             Game = new JamStudioGame();
             Game.RunOneFrame();
         }

@@ -189,6 +189,44 @@ namespace JamStudio.Tests
         }
 
         [Fact]
+        public void TheHostRelaysBetweenJoinedMachinesAndAClosedConnectionIsItsGamersLeaving()
+        {
+            NetworkSession host = Host(4);
+            NetworkSession first = JoinAsSecondMachine();
+            NetworkSession second = JoinAsSecondMachine();
+            try
+            {
+                PacketWriter writer = new PacketWriter();
+                writer.Write("hello");
+                first.LocalGamers[0].SendData(writer, SendDataOptions.Chat);
+                foreach (NetworkSession view in new[] { host, second })
+                {
+                    LocalNetworkGamer gamer = view.LocalGamers[0];
+                    Assert.True(gamer.IsDataAvailable);
+                    PacketReader reader = new PacketReader();
+                    gamer.ReceiveData(reader, out NetworkGamer sender);
+                    Assert.Equal("hello", reader.ReadString());
+                    Assert.False(sender.IsLocal || sender.IsHost);
+                }
+
+                first.Dispose();
+                string left = null;
+                second.GamerLeft += (s, e) => left = e.Gamer.Gamertag;
+                host.Update();
+                second.Update();
+                Assert.NotNull(left);
+                Assert.Equal(2, host.AllGamers.Count);
+                Assert.Equal(2, second.AllGamers.Count);
+            }
+            finally
+            {
+                host.Dispose();
+                first.Dispose();
+                second.Dispose();
+            }
+        }
+
+        [Fact]
         public void AFoundRoomIsJoinedAndTheHostRemovingThisMachineEndsIt()
         {
             Settle();
