@@ -1,8 +1,8 @@
 // Stand-in for XNA's gamer profiles (Microsoft.Xna.Framework.GamerServices): one local profile,
 // whose gamertag is the setting XNA_GAMERTAG (by default the user of this machine), is signed in
-// on PlayerIndex.One. It is no guest, is
-// signed in to LIVE and may buy content and, unless the game is a trial, play online, so that
-// the game's own checks run their course. Nobody signs in or out while the program runs.
+// on PlayerIndex.One. It is no guest, is signed in to LIVE and may buy content and, unless the
+// game is a trial, play online, so that the game's own checks run their course. Nobody signs in
+// or out while the program runs.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

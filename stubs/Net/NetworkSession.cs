@@ -348,24 +348,23 @@ namespace Microsoft.Xna.Framework.Net
                     return;
                 }
                 BinaryReader request = link.ReceiveWaiting();
-                Message kind = request == null ? Message.Query : (Message)request.ReadByte();
-                if (request != null && kind == Message.Join)
-                    Admit(link, request);
-                else
+                if (request != null && (Message)request.ReadByte() == Message.Join)
                 {
-                    if (request != null)
-                        lock (sync)
-                            link.Send(Message.Info, w =>
-                            {
-                                w.Write(ended);
-                                w.Write((int)type);
-                                w.Write(allGamers.First(g => g.IsHost).Gamertag);
-                                w.Write(allGamers.Count);
-                                w.Write(maxGamers);
-                                w.Write(privateGamerSlots);
-                            });
-                    link.Dispose();
+                    Admit(link, request);
+                    continue;
                 }
+                if (request != null)
+                    lock (sync)
+                        link.Send(Message.Info, w =>
+                        {
+                            w.Write(ended);
+                            w.Write((int)type);
+                            w.Write(allGamers.First(g => g.IsHost).Gamertag);
+                            w.Write(allGamers.Count);
+                            w.Write(maxGamers);
+                            w.Write(privateGamerSlots);
+                        });
+                link.Dispose();
             }
         }
 
@@ -428,7 +427,7 @@ namespace Microsoft.Xna.Framework.Net
                 byte[] message = DataMessage(data, sender.Id, recipientId);
                 if (IsHost)
                     Relay(message, null, recipientId);
-                else if (host != null && (recipient == null || !recipient.IsLocal))
+                else if (recipient == null || !recipient.IsLocal)
                     host.Send(message);
             }
         }
