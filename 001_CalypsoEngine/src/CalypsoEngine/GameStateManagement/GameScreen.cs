@@ -92,6 +92,8 @@ namespace CalypsoEngine.GameStateManagement
 
         bool isExiting = false;
 
+        bool exitWithChildren = false;
+
         public bool IsExiting
         {
             get { return isExiting; }
@@ -154,7 +156,10 @@ namespace CalypsoEngine.GameStateManagement
 
                 if (!UpdateTransition(gameTime, transitionOffTime, 1))
                 {
-                    ScreenManager.RemoveScreen(this);
+                    if (exitWithChildren)
+                        ScreenManager.RemoveScreenAndChildren(this);
+                    else
+                        ScreenManager.RemoveScreen(this);
                 }
             }
             else if (coveredByOtherScreen)
@@ -190,7 +195,10 @@ namespace CalypsoEngine.GameStateManagement
                 // An exiting screen is removed only once its fade-off reaches 1.
                 if (!UpdateTransition(gameTime, transitionOffTime, 1))
                 {
-                    ScreenManager.RemoveScreen(this);
+                    if (exitWithChildren)
+                        ScreenManager.RemoveScreenAndChildren(this);
+                    else
+                        ScreenManager.RemoveScreen(this);
                 }
             }
             else if (coveredByOtherScreen)
@@ -313,6 +321,7 @@ namespace CalypsoEngine.GameStateManagement
             else
             {
                 // Otherwise flag thatIm intentionally exiting the screen
+                exitWithChildren = true;
                 isExiting = true;
                 //Note that I'm not removing the screen yet, which will be done by Update
             }
