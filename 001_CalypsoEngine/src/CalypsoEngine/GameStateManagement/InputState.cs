@@ -493,7 +493,7 @@ namespace CalypsoEngine.GameStateManagement
 
         public bool IsRightDown(PlayerIndex? controllingPlayer, out PlayerIndex playerIndex)
         {
-            if (controllingPlayer != null)
+            if (controllingPlayer != null && IsActive[(int)controllingPlayer])
             {
                 playerIndex = (PlayerIndex)controllingPlayer;
 
