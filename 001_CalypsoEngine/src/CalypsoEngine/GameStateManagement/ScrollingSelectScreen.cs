@@ -172,6 +172,10 @@ namespace CalypsoEngine.GameStateManagement
             // While hidden, nothing is drawn, not even base.Draw.
             if(hide)
             {
+                if(hideStart == TimeSpan.Zero)
+                {
+                    hideStart = gameTime.TotalGameTime;
+                }
                 double timePassed = gameTime.TotalGameTime.TotalSeconds - hideStart.TotalSeconds;
                 if(timePassed >= hideLength)
                 {
