@@ -353,9 +353,12 @@ namespace CalypsoHelper
             catch(Exception)
                 {
                 Text.DisplayMessage("Error: Storage device removed during save.");
+                throw;
                 }
-
-            stream.Close();
+            finally
+                {
+                stream.Close();
+                }
             }
 
         /// <summary>
@@ -503,9 +506,9 @@ namespace CalypsoHelper
             
             try
                 {
-                // TitleContainer streams are read-only, so writing to this stream fails even after
-                // it opens.
-                stream = TitleContainer.OpenStream(fileName);
+                // TitleContainer streams are read-only, so a writable file stream is created in the
+                // program's folder, where TitleContainer reads.
+                stream = File.Create(Path.Combine(AppContext.BaseDirectory, fileName));
                 }
 
             catch
@@ -517,10 +520,15 @@ namespace CalypsoHelper
 
             Type generateSerializer = data.GetType();
 
-            XmlSerializer xmlSerializer = new XmlSerializer(generateSerializer);
-            xmlSerializer.Serialize(stream, data);
-
-            stream.Close();
+            try
+                {
+                XmlSerializer xmlSerializer = new XmlSerializer(generateSerializer);
+                xmlSerializer.Serialize(stream, data);
+                }
+            finally
+                {
+                stream.Close();
+                }
             }
 
         static public void LoadManifest(ContentManager Content)
