@@ -283,6 +283,9 @@ namespace CalypsoHelper
                 // A null argument gives a null entry in the types array.
                 argTypes[i] = args[i] == null ? null : args[i].GetType();
             }
+            // Null entries cannot be matched by type, so let the default binder choose the constructor.
+            if (Array.IndexOf(argTypes, null) >= 0)
+                return Activator.CreateInstance(t, args);
             System.Reflection.ConstructorInfo constructor = t.GetConstructor(argTypes);
             if (constructor == null)
             {
