@@ -32,6 +32,7 @@ namespace Microsoft.Xna.Framework.Net
         public bool HasVoice { get { return false; } }
         public bool IsTalking { get { return false; } }
         public bool IsMutedByLocalUser { get { return false; } }
+        public bool HasLeftSession { get; internal set; }
     }
 
     public sealed class LocalNetworkGamer : NetworkGamer

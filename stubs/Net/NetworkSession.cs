@@ -309,6 +309,7 @@ namespace Microsoft.Xna.Framework.Net
             foreach (NetworkGamer gamer in allGamers.Where(g => ids.Contains(g.Id)).ToList())
             {
                 allGamers.Remove(gamer);
+                gamer.HasLeftSession = true;
                 pendingEvents.Enqueue(new GamerLeftEventArgs(gamer));
             }
         }

@@ -48,6 +48,7 @@ namespace NetworkStateManagement
 
         private GamerCollection<NetworkGamer> gamers;
         private Method OnSelection;
+        private List<NetworkGamer> entryGamers = new List<NetworkGamer>();
 
         /// <param name="gamers">The GamerCollection to interpret as a menu entry</param>
         public PlayerListMenuScreen(string title, GamerCollection<NetworkGamer> gamers, Method OnSelection)
@@ -61,6 +62,7 @@ namespace NetworkStateManagement
             foreach (NetworkGamer gamer in gamers)
             {
                 AddMenuEntry(gamer.Gamertag, InternalOnSelection);
+                entryGamers.Add(gamer);
             }
         }
         /*************************************************************/
@@ -79,11 +81,11 @@ namespace NetworkStateManagement
 
         private void InternalOnSelection(object sender, CalypsoEngine.GameStateManagement.PlayerIndexEventArgs e)
         {
-            // Menu entries map to gamers by index. If gamers have left, SelectedEntry can be past
-            // the end of the collection, so the selection is refused.
-            if (gamers.Count > SelectedEntry)
+            // Menu entries map by index to the gamers captured when the menu was built. If that
+            // gamer has since left the session, the selection is refused.
+            if (entryGamers.Count > SelectedEntry && !entryGamers[SelectedEntry].HasLeftSession)
             {
-                OnSelection(gamers[SelectedEntry], e.PlayerIndex);
+                OnSelection(entryGamers[SelectedEntry], e.PlayerIndex);
             }
             else
             {
