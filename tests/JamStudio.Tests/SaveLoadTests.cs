@@ -136,6 +136,23 @@ namespace JamStudio.Tests
                 Assert.Empty(SongFiles());
                 game.Press(Keys.Enter);                       // nothing left to load: nothing happens
                 Assert.IsType<SaveLoad.LoadGameScreen>(game.TopScreen);
+
+                // Seven saves fill more than the six rows; deleting the last, scrolled to, leaves
+                // the window past the shorter list's end.
+                RecordingEditor.SetSong(song);
+                for (int i = 0; i < 7; i++)
+                {
+                    game.ScreenManager.AddScreen(new NewSaveLoadMenuScreen(), null);
+                    PressAll(Keys.Down, Keys.Enter, Keys.Enter);   // Save Recording, *New Save*
+                }
+                ToMainMenu();
+                PressAll(Keys.Down, Keys.Enter, Keys.Enter);
+                PressAll(Enumerable.Repeat(Keys.Down, 6).ToArray());
+                game.Press(Keys.Back);
+                game.Answer();
+                game.Frames(2);
+                Assert.Equal(12, SongFiles().Length);
+                Assert.IsType<SaveLoad.LoadGameScreen>(game.TopScreen);
             });
         }
 

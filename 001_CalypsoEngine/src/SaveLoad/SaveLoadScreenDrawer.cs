@@ -235,7 +235,8 @@ namespace SaveLoad
                     ++slotAdjust;
                 }
                 // Draw each of the displayed slots, including the extra slot at the start as needed.
-                int last = Math.Min(this.numSlotsToDisplay, SaveLoadManager.SaveGameDescriptions.Count + slotAdjust);
+                int last = Math.Min(this.numSlotsToDisplay, Math.Min(SaveLoadManager.SaveGameDescriptions.Count + slotAdjust,
+                    SaveLoadManager.SaveGameDescriptions.Count - firstDrawnSlot));
                 for (int i = slotAdjust;
                     i < last;
                     ++i)
