@@ -108,6 +108,7 @@ namespace JamStudio
             private bool isPlaying = false;
             private Cue[] cueList;
             private bool textDisplay = true;
+            private float? currentPitch = null;
 
             /// <summary>
             /// One cue per Note value. Each cue is prepared here and stored at the index equal to
@@ -215,6 +216,7 @@ namespace JamStudio
                 // A cue that has stopped cannot be played again, so a fresh cue with the same name
                 // replaces it.
                 cueList[(int)note] = soundBank.GetCue(cueList[(int)note].Name);
+                if (currentPitch.HasValue) cueList[(int)note].SetVariable("Pitch", currentPitch.Value);
             }
 
             public void PlayNote(Note note)
@@ -276,6 +278,7 @@ namespace JamStudio
             
             public void SetPitch(float pitch)
             {
+                currentPitch = pitch;
                 foreach (Cue c in cueList)
                 {
                     c.SetVariable("Pitch", pitch);
