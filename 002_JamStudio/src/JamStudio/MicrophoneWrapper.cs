@@ -298,9 +298,9 @@ namespace JamStudio
         {
             if (IsActive)
             {
-                // Stop returns true on success, so here true means the microphone is now stopped,
-                // not active.
-                return Stop();
+                // Stop returns true on success; the result reports the state after stopping.
+                Stop();
+                return IsActive;
             }
             
             return Start(); // true = active
@@ -338,11 +338,15 @@ namespace JamStudio
             if (audioBoost != 0 && !GameConstants.Instance().kinectMode &&
                 SettingsJ.Instance.audioBoostEnabled && microphone.IsHeadset)
             {
-                for (int i = 0; i < micSamples.Length; i++)
+                for (int i = 0; i + 1 < micSamples.Length; i += 2)
                 {
-                    // Byte arithmetic wraps around: with audioBoost 1 each byte is doubled modulo
-                    // 256, so a byte of 200 becomes 144.
-                    micSamples[i] += (byte)(micSamples[i] * audioBoost);
+                    // Samples are 16-bit little-endian; the gain is applied per sample and clamped
+                    // to the 16-bit range.
+                    int sample = (short)(micSamples[i] | (micSamples[i + 1] << 8));
+                    sample += (int)(sample * audioBoost);
+                    sample = Math.Max((int)short.MinValue, Math.Min((int)short.MaxValue, sample));
+                    micSamples[i] = (byte)sample;
+                    micSamples[i + 1] = (byte)(sample >> 8);
                 }
             }
 
