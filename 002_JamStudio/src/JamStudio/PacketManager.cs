@@ -510,6 +510,8 @@ namespace JamStudio
 
             if (recipient != null)
                 lobbyObject.LocalGamers[0].SendData(packetWriter, SendDataOptions.ReliableInOrder, recipient);
+            else
+                packetWriter.BaseStream.SetLength(0);
         }
 
         internal void ReadIncomingPackets(LocalNetworkGamer gamer)
