@@ -69,8 +69,9 @@ namespace JamStudio.Recording
 
         public virtual void UnPause()
         {
-            // Throws if Start or SetTimer has not set a timer yet; Pause tolerates that case.
-            time.UnPause();
+            // Does nothing if Start or SetTimer has not set a timer yet, as Pause does.
+            if (time != null)
+                time.UnPause();
         }
 
         #endregion
