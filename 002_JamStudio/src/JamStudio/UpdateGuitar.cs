@@ -15,11 +15,11 @@ namespace JamStudio
         /// <returns>Audio.Guitar.Note.</returns>
         private static Audio.Guitar.Note AssociatedNote(InputGuitar.Fret fret)
         {
-            // Maps a single fret to the note it sounds; Green is not listed, so it falls to the
+            // Maps a single fret to the note it sounds; Open is not listed, so it falls to the
             // default and sounds E.
             switch (fret)
             {
-                case InputGuitar.Fret.Open:
+                case InputGuitar.Fret.Green:
                     return Audio.Guitar.Note.F;
 
                 case InputGuitar.Fret.Red:
@@ -171,7 +171,7 @@ namespace JamStudio
             }
             else
             {
-                // With no fret held, the open string (F) is played.
+                // With no fret held, the open string (E) is played.
                 Audio.PlayNote(AssociatedNote(InputGuitar.Fret.Open));
             }
         }
