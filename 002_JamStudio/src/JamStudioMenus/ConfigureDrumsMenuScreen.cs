@@ -208,6 +208,22 @@ namespace JamStudioMenus
             }
 
             menuTitle = "Configure Drums for " + Functions.GetGamertag(configuringPlayer);
+            bool wasRockBandDrumKit = isRockBandDrumKit;
+            isRockBandDrumKit = Functions.IsRockBandDrumKit(configuringPlayer);
+            if (isRockBandDrumKit && !wasRockBandDrumKit)
+            {
+                MenuEntries.RemoveAt(3);
+                selectedEntry--;
+            }
+            else if (!isRockBandDrumKit && wasRockBandDrumKit)
+            {
+                MenuEntry kickPedalEntry = new MenuEntry(GetMenuEntryText(InputDrum.DrumPadColor.KickPedal));
+                kickPedalEntry.Selected += new System.EventHandler<PlayerIndexEventArgs>(ConfigureDrumPadEntrySelected);
+                kickPedalEntry.SecondaryTextOffset = Functions.PercentOfWidth(0.18);
+                kickPedalEntry.SecondaryTextOnHighlight = false;
+                MenuEntries.Insert(3, kickPedalEntry);
+                selectedEntry++;
+            }
             int numPads = Functions.GetEnumLength<InputDrum.DrumPadColor>();
             // Only the pad entries are relabelled; the kick pedal entry was removed on a Rock Band
             // kit.
