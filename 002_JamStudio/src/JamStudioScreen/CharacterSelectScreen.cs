@@ -194,8 +194,12 @@ namespace JamStudioScreen
         {
             if (hide)
             {
-                // hideStart is never assigned here, so it stays TimeSpan.Zero and this compares
-                // against total real time since start.
+                // hideStart is taken on the first Draw, so this compares against the time since
+                // this screen first drew.
+                if (hideStart == TimeSpan.Zero)
+                {
+                    hideStart = gameTime.TotalRealTime;
+                }
                 double elapsedTime = gameTime.TotalRealTime.TotalSeconds - hideStart.TotalSeconds;
                 if (elapsedTime < hideLength)
                 {
