@@ -258,6 +258,24 @@ namespace JamStudioScreen
             // Set the radio select screen title.
             menuTitle = "Configure Drums for " + CalypsoHelper.Functions.GetGamertag(configuringPlayer);
 
+            // Match the Yellow entry to the new player's kit type.
+            bool wasRockBandDrumKit = isRockBandDrumKit;
+            isRockBandDrumKit = CalypsoHelper.Functions.IsRockBandDrumKit(configuringPlayer);
+            if (isRockBandDrumKit && !wasRockBandDrumKit)
+            {
+                MenuEntries.RemoveAt(3);
+                selectedEntry--;
+            }
+            else if (!isRockBandDrumKit && wasRockBandDrumKit)
+            {
+                MenuEntry yellowMenuEntry = new MenuEntry("");
+                yellowMenuEntry.Selected += ConfigureDrumPadEntrySelected;
+                yellowMenuEntry.SecondaryTextOffset = (float)CalypsoHelper.Functions.PercentOfWidth(0.18);
+                yellowMenuEntry.SecondaryTextOnHighlight = false;
+                MenuEntries.Insert(3, yellowMenuEntry);
+                selectedEntry++;
+            }
+
             // Set each menu entry to the new player.
             int entriesToModify = CalypsoHelper.Functions.GetEnumLength<InputDrum.DrumPadColor>();
 
@@ -424,7 +442,7 @@ namespace JamStudioScreen
                 List<InputDrum.DrumPad[]> drumProfiles = new List<InputDrum.DrumPad[]>();
                 // Profiles are collected for players One through Four, in order, so list index n
                 // matches player n.
-                for (PlayerIndex n = 0; n <= PlayerIndex.Three; n++)
+                for (PlayerIndex n = 0; n <= PlayerIndex.Four; n++)
                 {
 
                     drumProfiles.Add(((InputDrum)CalypsoEngine.PlayerManager.player[(int)n].inputSource.input).DrumPads);
