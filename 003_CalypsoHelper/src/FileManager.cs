@@ -354,9 +354,11 @@ namespace CalypsoHelper
             }
             catch
             {
-                // Serialize failures are reported here rather than rethrown, so the caller that
-                // returns a bool still gets true after a failed serialize.
+                // Serialize failures are reported here and rethrown, so the caller that
+                // returns a bool gets false after a failed serialize.
                 Text.DisplayMessage("Error: Storage device removed during save.");
+                saver.Close();
+                throw;
             }
             saver.Close();
         }
