@@ -274,10 +274,12 @@ namespace CalypsoHelper
         {
             FieldInfo[] info = typeof(Type).GetFields(BindingFlags.Static | BindingFlags.Public);
             Type[] values = new Type[info.Length];
+            int index = 0;
             foreach (FieldInfo fieldInfo in info)
             {
-                values[(int)fieldInfo.GetValue(0)] = (Type)fieldInfo.GetValue(typeof(Type));
+                values[index++] = (Type)fieldInfo.GetValue(null);
             }
+            Array.Sort(values);
             return values;
         }
 
