@@ -119,7 +119,7 @@ namespace CalypsoHelper
             if (instance == null)
             {
                 instance = new GameConstants();
-                // Init writes to the static field, so it must run after instance is assigned. With
+                // Init fills in the placeholder positions from ScreenHeight. With
                 // the default ScreenHeight of 788, MessageY becomes 630 and DebugTextYPosition
                 // 197.
                 instance.Init();
@@ -137,14 +137,13 @@ namespace CalypsoHelper
 
         public void SetSuggestedMessageY()
         {
-            // Writes to the shared instance rather than this object, so calling it on any other
-            // GameConstants changes the singleton.
-            instance.MessageY = (int)(0.8 * instance.ScreenHeight);
+            // Writes to this object, which need not be the shared instance.
+            MessageY = (int)(0.8 * ScreenHeight);
         }
 
         public void SetSuggestedDebugTextYPosition()
         {
-            instance.DebugTextYPosition = instance.ScreenHeight / 4;
+            DebugTextYPosition = ScreenHeight / 4;
         }
 
         /// <summary>
