@@ -113,9 +113,9 @@ namespace CalypsoHelper
         /// <param name="newTime"></param>
         public void Set(TimeSpan newTime)
         {
-            // With the timer paused, this shifts startTime against the live clock while GetTime
-            // still reads pauseTime, so the result is only as set once unpaused.
-            startTime = Timer.currentTime - newTime;
+            // With the timer paused, this shifts startTime against pauseTime, which GetTime
+            // reads, so the result is as set both while paused and once unpaused.
+            startTime = (paused ? pauseTime : Timer.currentTime) - newTime;
         }
 
         /// <summary>
