@@ -145,6 +145,7 @@ namespace GameStateManagement
             protected internal set { isExiting = value; }
         }
         bool isExiting = false;
+        bool exitWithChildren = false;
 
         /// <summary>
         /// Checks whether this screen is active and can respond to user input.
@@ -235,7 +236,10 @@ namespace GameStateManagement
                 if (!UpdateTransition(gameTime, transitionOffTime, 1))
                 {
                     // When the transition finishes, remove the screen.
-                    ScreenManager.RemoveScreen(this);
+                    if (exitWithChildren)
+                        ScreenManager.RemoveScreenAndChildren(this);
+                    else
+                        ScreenManager.RemoveScreen(this);
                 }
             }
             else if (coveredByOtherScreen)
@@ -296,7 +300,10 @@ namespace GameStateManagement
                 if (!UpdateTransition(gameTime, transitionOffTime, 1))
                 {
                     // When the transition finishes, remove the screen.
-                    ScreenManager.RemoveScreen(this);
+                    if (exitWithChildren)
+                        ScreenManager.RemoveScreenAndChildren(this);
+                    else
+                        ScreenManager.RemoveScreen(this);
                 }
             }
             else if (coveredByOtherScreen)
@@ -539,6 +546,7 @@ namespace GameStateManagement
             else
             {
                 // Otherwise flag that it should transition off and then exit.
+                exitWithChildren = true;
                 isExiting = true;
             }
         }
