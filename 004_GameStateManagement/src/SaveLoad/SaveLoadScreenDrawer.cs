@@ -217,7 +217,8 @@ namespace SaveLoad
                 // Row i shows description i + firstDrawnSlot. With firstDrawnSlot -1, row 1 shows
                 // save 0. The loop never draws more than numSlotsToDisplay rows.
                 for (int i = additionalDrawnSlot, iMax = Math.Min(numSlotsToDisplay,
-                    SaveLoadManager.SaveGameDescriptions.Count + additionalDrawnSlot);
+                    Math.Min(SaveLoadManager.SaveGameDescriptions.Count + additionalDrawnSlot,
+                        SaveLoadManager.SaveGameDescriptions.Count - firstDrawnSlot));
                     i < iMax; i++)
                 {
                     firstSlotPositionInternal = new Vector2(firstSlotPosition.X, firstSlotPosition.Y);
