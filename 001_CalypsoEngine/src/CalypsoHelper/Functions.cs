@@ -257,8 +257,7 @@ namespace CalypsoHelper
         }
 
         /// <summary>
-        /// Each constant is stored at the slot given by its integer value, so this expects values
-        /// that run from 0 with no gaps and can be cast to int.
+        /// The constants in order of their values.
         /// </summary>
         public static Type[] GetEnumValues<Type>()
         {
@@ -268,10 +267,12 @@ namespace CalypsoHelper
               | System.Reflection.BindingFlags.Public
               );
             Type[] valArr = new Type[entries.Length];
+            int index = 0;
             foreach (System.Reflection.FieldInfo f in entries)
             {
-                valArr[(int)f.GetValue(0)] = (Type)f.GetValue(typeof(Type));
+                valArr[index++] = (Type)f.GetValue(null);
             }
+            Array.Sort(valArr);
             return valArr;
         }
 
