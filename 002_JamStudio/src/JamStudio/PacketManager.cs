@@ -494,6 +494,7 @@ namespace JamStudio
             }
             catch (Exception)
             {
+                packetWriter.BaseStream.SetLength(0);
                 return false;
             }
         }
