@@ -182,7 +182,8 @@ namespace JamStudio.Recording
         public override void UnPause()
         {
             base.UnPause();
-            PlayMidClips();
+            if (time != null)
+                PlayMidClips();
         }
 
         public override void Clear()
