@@ -62,8 +62,8 @@ namespace JamStudio.Screen
                 CalypsoHelper.Functions.GetGamertag(playerIndex);
 
             this.configuringPlayer = playerIndex;
-            // The kit type is read once and kept, so the pad-to-entry mapping does not change
-            // while the screen stays open, even through Change Player.
+            // The kit type is read here and again on Change Player, which adds or removes the
+            // cymbal entry to match.
             if (Functions.IsRockBandDrumKit(configuringPlayer))
                 isRockBandDrumKit = true;
 
@@ -256,9 +256,27 @@ namespace JamStudio.Screen
                 menuTitle = "Configure Drums for " +
                     CalypsoHelper.Functions.GetGamertag(configuringPlayer);
 
-                // Only the drum entries at the top are relabeled. Because the list was built for
-                // the original player's kit type, the count and offset come from
-                // isRockBandDrumKit.
+                // Match the cymbal entry to the new player's kit type.
+                bool wasRockBandDrumKit = isRockBandDrumKit;
+                isRockBandDrumKit = Functions.IsRockBandDrumKit(configuringPlayer);
+                if (isRockBandDrumKit && !wasRockBandDrumKit)
+                {
+                    MenuEntries.RemoveAt(3);
+                    selectedEntry--;
+                }
+                else if (!isRockBandDrumKit && wasRockBandDrumKit)
+                {
+                    MenuEntry cymbalEntry = new MenuEntry("");
+                    cymbalEntry.Selected += ConfigureDrumPadEntrySelected;
+                    cymbalEntry.SecondaryText = GetMenuEntrySecondaryText(InputDrum.DrumPadColor.OrangeCymbal);
+                    cymbalEntry.SecondaryTextOffset = Functions.PercentOfWidth(.18);
+                    cymbalEntry.SecondaryTextOnHighlight = false;
+                    MenuEntries.Insert(3, cymbalEntry);
+                    selectedEntry++;
+                }
+
+                // Only the drum entries at the top are relabeled, as many as the new player's kit
+                // type has.
                 int drumPadsCount = CalypsoHelper.Functions.GetEnumLength<InputDrum.DrumPadColor>();
 
                 if (isRockBandDrumKit)
