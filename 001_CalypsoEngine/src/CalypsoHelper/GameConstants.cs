@@ -110,14 +110,15 @@ namespace CalypsoHelper
 
         public void SetSuggestedMessageY()
         {
-            // Writes the static instance, not this. At 1080 height this gives 864.
-            instance.MessageY = (int)(0.8 * instance.ScreenHeight);
+            // Writes to this object, which need not be the shared instance. At 1080 height this
+            // gives 864.
+            MessageY = (int)(0.8 * ScreenHeight);
         }
 
         public void SetSuggestedDebugTextYPosition()
         {
             // At 1080 height this gives 270.
-            instance.DebugTextYPosition = instance.ScreenHeight / 4;
+            DebugTextYPosition = ScreenHeight / 4;
         }
 
         /// <summary>
