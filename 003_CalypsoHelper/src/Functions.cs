@@ -297,6 +297,9 @@ namespace CalypsoHelper
                 types[i] = args[i] == null ? null : args[i].GetType();
             }
 
+            // Null entries cannot be matched by type, so let the default binder choose the constructor.
+            if (Array.IndexOf(types, null) >= 0)
+                return Activator.CreateInstance(t, args);
             ConstructorInfo cons = t.GetConstructor(types);
             if (cons == null) throw new MissingMethodException();
             return cons.Invoke(args);
