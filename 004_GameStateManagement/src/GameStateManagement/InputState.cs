@@ -309,8 +309,7 @@ namespace GameStateManagement
         /// <param name="playerIndex">This will be set by the method to contain the index of the player who pressed a key</param>
         public bool IsRightDown(PlayerIndex? controllingPlayer, out PlayerIndex playerIndex)
         {
-            // IsActive is not consulted here, so an inactive controllingPlayer is still read.
-            if (controllingPlayer.HasValue)
+            if (controllingPlayer.HasValue && IsActive[controllingPlayer.Value.GetHashCode()])
             {
                 playerIndex = controllingPlayer.Value;
 
