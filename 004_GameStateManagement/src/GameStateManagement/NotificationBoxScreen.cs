@@ -18,6 +18,7 @@ namespace GameStateManagement
 
         Texture2D gradientTexture;
         Texture2D AbuttonTexture;
+        bool drawOkButton;
 
         #endregion
 
@@ -45,6 +46,7 @@ namespace GameStateManagement
 
             // The prompt goes two line breaks below the message. The A icon is drawn on that last
             // line.
+            drawOkButton = includeUsageText;
             if (includeUsageText)
                 this.message = message + usageText;
             else
@@ -125,9 +127,10 @@ namespace GameStateManagement
             // on the prompt line at the text's left edge.
             Vector2 origin = new Vector2(0, AbuttonTexture.Height);
 
-            DrawFunctions.Draw(spriteBatch, AbuttonTexture, 
-                new Vector2(textPosition.X, textPosition.Y + textSize.Y),
-                null, Color.White, 0, origin, 1f, SpriteEffects.None, 0f);
+            if (drawOkButton)
+                DrawFunctions.Draw(spriteBatch, AbuttonTexture, 
+                    new Vector2(textPosition.X, textPosition.Y + textSize.Y),
+                    null, Color.White, 0, origin, 1f, SpriteEffects.None, 0f);
 
             spriteBatch.End();
         }
