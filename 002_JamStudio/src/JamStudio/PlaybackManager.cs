@@ -145,11 +145,14 @@ namespace JamStudio
         }
 
         /// <summary>
-        /// Throws if no timer has been set yet.
+        /// Does nothing if no timer has been set yet, as Pause does.
         /// </summary>
         public void UnPause()
         {
-            time.UnPause();
+            if (time != null)
+            {
+                time.UnPause();
+            }
         }
 
         public delegate void Method(string cue, int anim, float vol);

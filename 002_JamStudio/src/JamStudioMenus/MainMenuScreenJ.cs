@@ -406,8 +406,12 @@ namespace JamStudioMenus
         {
             if (hide)
             {
-                // hideStart is never assigned here, so it stays at zero and the delay counts from
-                // the start of real time rather than from when the screen opened.
+                // hideStart is taken on the first Draw, so the delay counts from when this screen
+                // first drew.
+                if (hideStart == TimeSpan.Zero)
+                {
+                    hideStart = gameTime.TotalRealTime;
+                }
                 double time = gameTime.TotalRealTime.TotalSeconds - hideStart.TotalSeconds;
                 if (time < hideLength)
                     return;
