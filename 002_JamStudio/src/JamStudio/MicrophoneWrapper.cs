@@ -344,7 +344,7 @@ namespace JamStudio
                     // to the 16-bit range.
                     int sample = (short)(micSamples[i] | (micSamples[i + 1] << 8));
                     sample += (int)(sample * audioBoost);
-                    sample = Math.Max((int)short.MinValue, Math.Min((int)short.MaxValue, sample));
+                    sample = Math.Max(short.MinValue, Math.Min(short.MaxValue, sample));
                     micSamples[i] = (byte)sample;
                     micSamples[i + 1] = (byte)(sample >> 8);
                 }
