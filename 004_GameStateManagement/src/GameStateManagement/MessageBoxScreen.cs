@@ -15,7 +15,6 @@ namespace GameStateManagement
     {
         #region Fields
         Texture2D BbuttonTexture;
-        bool drawCancelButton;
         #endregion
 
         #region Events
@@ -42,7 +41,6 @@ namespace GameStateManagement
             // original message replaces it, so only this A/B prompt remains.
             const string usageText = "\n\n A  button = ok        B  button = cancel";
 
-            drawCancelButton = includeUsageText;
             if (includeUsageText)
                 this.message = message + usageText;
         }
@@ -126,7 +124,7 @@ namespace GameStateManagement
             // The X offset is the measured width of the A half of the prompt. This places the B
             // icon after it on the same line, so rewording the prompt means updating this string
             // too.
-            if (drawCancelButton)
+            if (hasUsageText)
                 DrawFunctions.Draw(spriteBatch, BbuttonTexture,
                     new Vector2(textPosition.X + font.MeasureString(" A  button = ok      ").X, 
                         textPosition.Y + textSize.Y),

@@ -18,7 +18,7 @@ namespace GameStateManagement
 
         Texture2D gradientTexture;
         Texture2D AbuttonTexture;
-        bool drawOkButton;
+        protected bool hasUsageText;
 
         #endregion
 
@@ -46,7 +46,7 @@ namespace GameStateManagement
 
             // The prompt goes two line breaks below the message. The A icon is drawn on that last
             // line.
-            drawOkButton = includeUsageText;
+            hasUsageText = includeUsageText;
             if (includeUsageText)
                 this.message = message + usageText;
             else
@@ -127,7 +127,7 @@ namespace GameStateManagement
             // on the prompt line at the text's left edge.
             Vector2 origin = new Vector2(0, AbuttonTexture.Height);
 
-            if (drawOkButton)
+            if (hasUsageText)
                 DrawFunctions.Draw(spriteBatch, AbuttonTexture, 
                     new Vector2(textPosition.X, textPosition.Y + textSize.Y),
                     null, Color.White, 0, origin, 1f, SpriteEffects.None, 0f);

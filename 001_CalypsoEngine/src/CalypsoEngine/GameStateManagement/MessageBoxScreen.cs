@@ -14,7 +14,6 @@ namespace CalypsoEngine.GameStateManagement
     public class MessageBoxScreen : NotificationBoxScreen
     {
         Texture2D BbuttonTexture;
-        bool drawCancelButton;
 
         /// <summary>
         /// Event raised when the user hits the B, Back, Start or Esc keys.
@@ -47,8 +46,6 @@ namespace CalypsoEngine.GameStateManagement
         public MessageBoxScreen(string message, bool includeUsageText, double delay)
             : base(message, includeUsageText, delay)
         {
-            drawCancelButton = includeUsageText;
-
             // Append the button usage text.
             if (includeUsageText)
                 this.message = message + "\n\n A  button = ok        B  button = cancel";
@@ -120,7 +117,7 @@ namespace CalypsoEngine.GameStateManagement
             spriteBatch.Begin();
 
             // Draw the "B" button
-            if (drawCancelButton)
+            if (hasUsageText)
                 DrawFunctions.Draw(spriteBatch, BbuttonTexture, new Vector2(position.X + font.MeasureString(" A  button = ok      ").X, position.Y + textSize.Y), null, Color.White, 0.0f, buttonOrigin, 1.0f, SpriteEffects.None, 0.0f);
 
             spriteBatch.End();

@@ -20,7 +20,7 @@ namespace CalypsoEngine.GameStateManagement
         protected string message;
         Texture2D gradientTexture;
         Texture2D AbuttonTexture;
-        bool drawOkButton;
+        protected bool hasUsageText;
 
         #endregion
 
@@ -53,7 +53,7 @@ namespace CalypsoEngine.GameStateManagement
         {
             // With usage text on, the "A button = ok" hint is added after a blank line. The
             // one-argument constructor always does this and uses a 0.2 second delay.
-            drawOkButton = includeUsageText;
+            hasUsageText = includeUsageText;
             if (includeUsageText)
             {
                 this.message = message + "\n\n A  button = ok";
@@ -167,7 +167,7 @@ namespace CalypsoEngine.GameStateManagement
             // the bottom of the text, so it sits on the last line, which is the hint line when
             // usage text is on.
             Vector2 ATextPos = new Vector2(0, AbuttonTexture.Height);
-            if (drawOkButton)
+            if (hasUsageText)
                 DrawFunctions.Draw(spriteBatch, AbuttonTexture, new Vector2(textPosition.X, textPosition.Y + textSize.Y), null, Color.White, 0, ATextPos, 1, SpriteEffects.None, 0);
 
             spriteBatch.End();
