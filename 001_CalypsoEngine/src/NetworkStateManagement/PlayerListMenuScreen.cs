@@ -46,7 +46,6 @@ namespace NetworkStateManagement
         public static bool ExitFlag = false;
         public delegate void Method(NetworkGamer selectedGamer, PlayerIndex playerIndex);
 
-        private GamerCollection<NetworkGamer> gamers;
         private Method OnSelection;
         private List<NetworkGamer> entryGamers = new List<NetworkGamer>();
 
@@ -54,7 +53,6 @@ namespace NetworkStateManagement
         public PlayerListMenuScreen(string title, GamerCollection<NetworkGamer> gamers, Method OnSelection)
             : base(title)
         {
-            this.gamers = gamers;
             this.OnSelection = OnSelection;
 
             // Entries are built once from the collection as it stands now. Gamers leaving later
