@@ -318,10 +318,8 @@ namespace CalypsoHelper
             Vector2 scaledPosition = Scale(position);
             color = Color.FromNonPremultiplied(color.ToVector4());
 
-            // Rotation and effects given by the caller are not passed on here; the text is always
-            // unrotated and unflipped.
-            spriteBatch.DrawString(font, text, scaledPosition, color, 0, origin, (float)(GameConstants.Instance().DisplayScale) * scale,
-                SpriteEffects.None, 0);
+            spriteBatch.DrawString(font, text, scaledPosition, color, rotation, origin, (float)(GameConstants.Instance().DisplayScale) * scale,
+                effects, layerDepth);
         }
 
         /// <summary>
@@ -330,8 +328,8 @@ namespace CalypsoHelper
         public static void DrawUserPrimitives(GraphicsDevice graphicsDevice, PrimitiveType primitiveType, VertexPositionColor[] vertexData, int vertexOffset,
             int primitiveCount)
         {
-            // Positions are scaled in place, so the caller's array is changed. Passing the same
-            // array twice scales it twice.
+            // Positions are scaled in a copy, so the caller's array stays as it was given.
+            vertexData = (VertexPositionColor[])vertexData.Clone();
             for (int i = 0; i < vertexData.Length; ++i)
             {
                 vertexData[i].Position.X = Scale(vertexData[i].Position.X);
